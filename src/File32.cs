@@ -35,6 +35,7 @@ internal class File32
 
     private const uint GENERIC_READ = 0x80000000;
     private const uint GENERIC_WRITE = 0x40000000;
+    private const uint CREATE_ALWAYS = 2;
     private const uint OPEN_EXISTING = 3;
     private const uint OPEN_ALWAYS = 4;
     private const uint FILE_FLAG_SEQUENTIAL_SCAN = 0x08000000;
@@ -107,8 +108,8 @@ internal class File32
 
     public static bool WriteAllBytes(string FileName, Byte[] TheDataBytes)
     {
-        // OPEN_ALWAYS keeps existing contents, so bytes past the written length stay in the file.
-        IntPtr tempHandle = CreateFile(FileName, File32.GENERIC_READ | File32.GENERIC_WRITE, File32.FILE_SHARE_READ | File32.FILE_SHARE_WRITE | File32.FILE_SHARE_DELETE, 0, File32.OPEN_ALWAYS, File32.GENERIC_ALL, 0);
+        // CREATE_ALWAYS empties an existing file, so nothing of a longer old file stays behind.
+        IntPtr tempHandle = CreateFile(FileName, File32.GENERIC_READ | File32.GENERIC_WRITE, File32.FILE_SHARE_READ | File32.FILE_SHARE_WRITE | File32.FILE_SHARE_DELETE, 0, File32.CREATE_ALWAYS, File32.GENERIC_ALL, 0);
 
         int tempWritten = File32.Write(tempHandle, TheDataBytes, 0, TheDataBytes.Length);
         File32.CloseHandle(tempHandle);

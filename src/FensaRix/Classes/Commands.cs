@@ -14,7 +14,7 @@ namespace FensaRix.Classes
         public static byte     gECU = 0xE8;
         public static byte     gTester = 0xF9;
 
-        public static bool bDebugExitFlag = false;
+        public static bool bDebugExitFlag = true;
 
         public static int m_iDataLength_CAN;
         public static string m_sPath = Directory.GetCurrentDirectory() + "\\" + "config.ini";

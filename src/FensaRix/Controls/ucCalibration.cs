@@ -107,15 +107,13 @@ namespace FensaRix.Controls
         {
             try
             {
-                // Stays disabled until calpick.exe exits, so only one copy is started from here.
+                // Stays disabled until the monitor ends (Lockbuttons_Tick), so only one calpick.exe,
+                // which IP_Monitor starts once it listens, runs from here.
                 bnEditCal.Enabled = false;
-                process = new System.Diagnostics.Process();
-                process.EnableRaisingEvents = true;
-                process.StartInfo.FileName = Application.StartupPath + @"\calpick.exe";
-                process.StartInfo.Arguments = "";
-                process.StartInfo.WorkingDirectory = strFolderLocation;
-                process.Exited += new EventHandler(Proc_Exited);
-                process.Start();
+                ipMon = new IP_Monitor();
+                ipMon.OnStatusChange += new IP_Monitor.MyStatus(ipMon_OnStatusChange);
+                ipMon.Start();
+                Lockbuttons.Enabled = true;
             }
             catch
             {
@@ -166,7 +164,7 @@ namespace FensaRix.Controls
 
         private void UpdateGBCal(List<object> items)
         {
-
+            gbCalibration.Text = "Calibration - " + (string)items[0];
         }
 
         #region " Calibration Nudge "

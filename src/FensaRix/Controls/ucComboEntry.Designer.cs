@@ -25,7 +25,9 @@ namespace FensaRix.Controls
             // 
             // imageList1
             // 
-            this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
+            // Two blank placeholders (accept, cancel): Mono cannot read or write an ImageListStreamer.
+            this.imageList1.Images.Add(new System.Drawing.Bitmap(16, 16));
+            this.imageList1.Images.Add(new System.Drawing.Bitmap(16, 16));
             this.imageList1.TransparentColor = System.Drawing.Color.Fuchsia;
             this.imageList1.Images.SetKeyName(0, "accept.bmp");
             this.imageList1.Images.SetKeyName(1, "cancel.bmp");

@@ -405,7 +405,7 @@ namespace FensaRix.Controls
                 if (m_sResponse != "" && m_bUiFlag)
                 {
                     //To Avoid Repetitive Entries In The Stack
-                    if(m_sResponse != "Invalid command")
+                    if(m_sResponse.Trim() != "Invalid command")
                     {
                         DownStack.Push(m_sCmd);
                     }
@@ -446,7 +446,7 @@ namespace FensaRix.Controls
                 if (m_sResponse != "" && m_bUiFlag)
                 {
                     //To Avoid Repetitive Entries In The Stack
-                    if (m_sResponse != "Invalid command")
+                    if (m_sResponse.Trim() != "Invalid command")
                     {
                         DownStack.Push(m_sCmd);
                     }

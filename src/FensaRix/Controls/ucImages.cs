@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using FensaRix.Classes;
-using SAfeDM;
+using SAfeDMs;
 using SAfeData;
 using SAfeImage;
 

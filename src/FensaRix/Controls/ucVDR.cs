@@ -899,6 +899,77 @@ namespace FensaRix.Controls
         }
 
         /// <summary>
+        /// Asks the module for one chunk of m_sFilename: a start frame (ciRequest, ciFilenameFlag,
+        /// iByteSize as four bytes), iPacketCount data frames (ciDataTxRequest, sequence from 0,
+        /// six bytes) carrying ciReadFlag, the chunk index (high, low) and sPaddedText, and an end
+        /// frame (ciEndTxRequest, sequence). Each frame must be acknowledged with ciRequest, FF, 0
+        /// within two seconds, or this throws.
+        /// </summary>
+        private void ReadRequestHeader_Cancase(RP1210Channel pConn, int iByteSize, int iPacketCount, char[] sPaddedText, UInt32 iChunkData)
+        {
+            byte[] abChunk = ChunkData2Hex((int)iChunkData);
+            byte[] abPayload = new byte[iPacketCount * ciCanBuffSize];
+            abPayload[0] = ciReadFlag;
+            abPayload[1] = abChunk[0];
+            abPayload[2] = abChunk[1];
+            for (int i = 0; i < sPaddedText.Length && i + 3 < abPayload.Length; i++)
+            {
+                abPayload[i + 3] = (byte)sPaddedText[i];
+            }
+
+            SendRequestFrame(pConn, new byte[] { ciRequest, ciFilenameFlag, (byte)(iByteSize >> 24), (byte)(iByteSize >> 16),
+                (byte)(iByteSize >> 8), (byte)iByteSize, ciDefaultVal, ciDefaultVal });
+            for (int iPacket = 0; iPacket < iPacketCount; iPacket++)
+            {
+                byte[] abFrame = new byte[8];
+                abFrame[0] = ciDataTxRequest;
+                abFrame[1] = (byte)iPacket;
+                Array.Copy(abPayload, iPacket * ciCanBuffSize, abFrame, 2, ciCanBuffSize);
+                SendRequestFrame(pConn, abFrame);
+            }
+            SendRequestFrame(pConn, new byte[] { ciEndTxRequest, (byte)iPacketCount, ciDefaultVal, ciDefaultVal,
+                ciDefaultVal, ciDefaultVal, ciDefaultVal, ciDefaultVal });
+        }
+
+        /// <summary>
+        /// Sends eight data bytes from the tool to the module and waits for the acknowledgement.
+        /// </summary>
+        private void SendRequestFrame(RP1210Channel pConn, byte[] abData)
+        {
+            byte[] abSend = new byte[ciSendBuffSize];
+            abSend[1] = ciFlag;
+            abSend[3] = ciPriority;
+            abSend[4] = ciFensarixAddress;
+            abSend[5] = ciSafeTrakAddress;
+            Array.Copy(abData, 0, abSend, 6, abData.Length);
+            if (pConn.Write(abSend, false) != RP1210ErrorCode.ERR_SUCCESS)
+            {
+                throw new Exception("Unable to send the read request.");
+            }
+
+            DateTime startTime = DateTime.Now;
+            while (DateTime.Now.Subtract(startTime).TotalMilliseconds < 2000)
+            {
+                byte[] ablRet = new byte[ciReadBuffSize];
+                if (pConn.Read(ref ablRet, true) > ((RP1210ErrorCode)ciReadError))
+                {
+                    throw new Exception("Error reading the acknowledgement.");
+                }
+                if (ablRet[4] == 0x00 && ablRet[5] == ciFlag && ablRet[6] == 0x00
+                    && ablRet[8] == ciSafeTrakAddress && ablRet[9] == ciFensarixAddress
+                    && ablRet[10] == ciRequest && ablRet[11] == ciDefaultVal)
+                {
+                    if (ablRet[12] != 0)
+                    {
+                        throw new Exception("The read request was rejected.");
+                    }
+                    return;
+                }
+            }
+            throw new Exception("No acknowledgement of the read request.");
+        }
+
+        /// <summary>
         /// Opens and configures the channel for ExecuteRead_CANCASE. Failures after Connect
         /// disconnect before throwing, so a caller only ever disconnects a fully set-up channel.
         /// </summary>
@@ -917,7 +988,7 @@ namespace FensaRix.Controls
                 throw new Exception("Could not setup device");
             }
 
-            tmpConn = dev.CreateChannel((short)Data.GetDeviceId(), Data.GetBaudRate(),
+            tmpConn = dev.CreateChannel((short)Classes.Commands.GetDeviceId(), Classes.Commands.GetBaudRate(),
                 1024, 1024, true);
            
             if (tmpConn == null)

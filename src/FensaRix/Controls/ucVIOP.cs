@@ -498,6 +498,7 @@ namespace FensaRix.Controls
            byte[] custByte = new byte[m_ciCustBuffSize];
    
             FileStream fsFile = new FileStream(pFileName, FileMode.Open);
+            nCustomeParamsBytesIncluded = 0;
 
             // A file longer than 30 bytes is read as 16 customer bytes followed by 29 VIOP bytes,
             // which is the 45-byte encoder layout. A 29-byte file is read as VIOP only.
@@ -1638,7 +1639,7 @@ namespace FensaRix.Controls
         private void GetUnusedByteInfo_Viop()
         {
             StringBuilder szBuf = new StringBuilder();
-             m_uiArrViop.Initialize();
+             Array.Clear(m_uiArrViop, 0, m_uiArrViop.Length);
             try
             {
                 FileStream fs = System.IO.File.Open(m_sConfigFile, FileMode.Open);
@@ -1696,7 +1697,7 @@ namespace FensaRix.Controls
         private void GetUnusedByteInfo_Cust()
         {
             StringBuilder szBuf = new StringBuilder();
-            m_uiArrViop.Initialize();
+            Array.Clear(m_uiArrCust, 0, m_uiArrCust.Length);
             try
             {
                 FileStream fs = System.IO.File.Open(m_sConfigFile, FileMode.Open);

@@ -43,7 +43,7 @@ namespace FensaRix.Forms
             { 
                 //if log required, call enable log only 
                 ucVDR1.EnableLog(); 
-                ucDebug1.EnableLog();
+                Commands.EnableLog();
             }
 
             //write version to config.ini
