@@ -78,6 +78,7 @@ static uint8_t *xfer_in;             /* transfer being received */
 static int xfer_type, xfer_len, xfer_got;
 static uint8_t *reply;               /* answer waiting for the 0x34 request */
 static int reply_len, reply_type;
+static int reboot_after_reply;        /* "reboot" answers first, then reboots */
 static uint8_t *tp_data;             /* transport protocol transfer to the tester */
 static int tp_len;
 static uint32_t tp_pgn;
@@ -454,7 +455,7 @@ static void text_command(char *cmd)
     } else if (strcmp(cmd, "reboot") == 0) {
         uint8_t *z = calloc(1, 1);
         set_reply(z, 1);
-        reboot();
+        reboot_after_reply = 1;
     } else if (sscanf(cmd, "cat %127s", name) == 1) {
         int len;
         uint8_t *data = load(base_name(name), &len);
@@ -466,19 +467,22 @@ static void text_command(char *cmd)
         set_text_reply("Invalid command\r\n");
 }
 
-/* Type-0 container: 01 06 len(4) name\0 contents crc(2); CRC-16/CCITT (0x1021, from 0) over
- * 06..contents, as the program's Crc16Ccitt computes it. */
+/* Type-0 container: 01 06 len(4) name\0 contents crc(2, high first) over 06..contents, by the
+ * same table-driven CRC (polynomial 0x1021, from 0) as the program's Crc16Ccitt. */
 static int store_container(const uint8_t *d, int len)
 {
-    uint16_t crc = 0;
+    uint16_t table[256], crc = 0;
     int n, namelen;
     if (len < 9 || d[0] != 1 || d[1] != 6)
         return 0;
-    for (int i = 1; i < len - 2; i++) {
-        crc ^= (uint16_t)(d[i] << 8);
-        for (int b = 0; b < 8; b++)
-            crc = (crc & 0x8000) ? (uint16_t)((crc << 1) ^ 0x1021) : (uint16_t)(crc << 1);
+    for (int i = 0; i < 256; i++) {
+        uint16_t t = 0, a = (uint16_t)(i << 8);
+        for (int b = 0; b < 8; b++, a <<= 1)
+            t = ((t ^ a) & 0x8000) ? (uint16_t)((t << 1) ^ 0x1021) : (uint16_t)(t << 1);
+        table[i] = t;
     }
+    for (int i = 1; i < len - 2; i++)
+        crc = (uint16_t)((crc >> 8) ^ table[(crc ^ d[i]) & 0xFF]);
     if (((crc >> 8) & 0xFF) != d[len - 2] || (crc & 0xFF) != d[len - 1])
         return 0;
     n = (d[2] << 24) | (d[3] << 16) | (d[4] << 8) | d[5];
@@ -637,6 +641,10 @@ static void on_transfer(const uint8_t *d)
             xfer_frame(none, 2);
         }
         set_reply(NULL, 0);
+        if (reboot_after_reply) {
+            reboot_after_reply = 0;
+            reboot();
+        }
         break;
     }
 }
