@@ -395,6 +395,7 @@ int rmdir(const char *path) { NEXT(rmdir); SLASHED(path, real(path)); }
 int mkdir(const char *path, mode_t mode) { NEXT(mkdir); SLASHED(path, real(path, mode)); }
 int chdir(const char *path) { NEXT(chdir); SLASHED(path, real(path)); }
 DIR *opendir(const char *path) { NEXT(opendir); SLASHED(path, real(path)); }
+FILE *fopen(const char *path, const char *mode) { NEXT(fopen); SLASHED(path, real(path, mode)); }
 
 int rename(const char *from, const char *to)
 {

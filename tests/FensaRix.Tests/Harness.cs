@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -86,6 +87,54 @@ namespace FensaRix.Tests
         protected static T Field<T>(object target, string name)
         {
             return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
+        }
+
+        /// <summary>
+        /// Answers the message boxes the program shows, on any thread, in order (the last answer
+        /// repeats), and keeps their texts.
+        /// </summary>
+        protected sealed class Boxes : IDisposable
+        {
+            public readonly System.Collections.Generic.List<string> Texts = new System.Collections.Generic.List<string>();
+            readonly DialogResult[] answers;
+            readonly System.Threading.Timer timer;
+
+            public Boxes(params DialogResult[] pAnswers)
+            {
+                answers = pAnswers.Length > 0 ? pAnswers : new[] { DialogResult.OK };
+                timer = new System.Threading.Timer(Answer, null, 50, 50);
+            }
+
+            void Answer(object state)
+            {
+                Form[] forms;
+                try { forms = Application.OpenForms.Cast<Form>().ToArray(); }
+                catch (InvalidOperationException) { return; }
+                foreach (Form form in forms)
+                {
+                    FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+                    if (text == null || !form.Visible || form.Tag != null)
+                        continue;
+                    form.Tag = "answered";
+                    DialogResult answer;
+                    lock (Texts)
+                    {
+                        Texts.Add((string)text.GetValue(form));
+                        answer = answers[Math.Min(Texts.Count, answers.Length) - 1];
+                    }
+                    form.BeginInvoke((Action)(() => form.DialogResult = answer));
+                }
+            }
+
+            public int Count
+            {
+                get { lock (Texts) return Texts.Count; }
+            }
+
+            public void Dispose()
+            {
+                timer.Dispose();
+            }
         }
 
         /// <summary>Lets the message loop run until the condition holds or the time is up.</summary>
