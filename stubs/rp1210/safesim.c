@@ -5,7 +5,8 @@
  * and a frame sent on the bus reaches every other client and the module. The module keeps its
  * state in a folder (SAFETRAK_STATE, else the default under stubs/) and answers from it:
  * the module transfer protocol (PGN 0xEF00), J1939 requests, DM7, the transport protocol, the
- * reset frame, and its DM1 broadcast once a second.
+ * reset frame, and its DM1 broadcast once a second. Snapshots go out at the pace of the
+ * throttle the program asks for.
  */
 #include <ctype.h>
 #include <dirent.h>
@@ -79,6 +80,8 @@ static int xfer_type, xfer_len, xfer_got;
 static uint8_t *reply;               /* answer waiting for the 0x34 request */
 static int reply_len, reply_type;
 static int reboot_after_reply;        /* "reboot" answers first, then reboots */
+static uint8_t *stream;              /* snapshot going out at the pace of its throttle */
+static int stream_len, stream_sent, stream_seq, stream_rate;
 static uint8_t *tp_data;             /* transport protocol transfer to the tester */
 static int tp_len;
 static uint32_t tp_pgn;
@@ -552,6 +555,7 @@ static void xfer_done(void)
                  (xfer_len > 0 && xfer_in[0] == 100 && module_type_raw_capable()) ? "raw" : "jpg");
         data = load(name, &len);
         set_reply(data, data ? len : 0);
+        stream_rate = 4 * (xfer_len > 1 && xfer_in[1] > 0 ? xfer_in[1] : 1);
         break;
     case 4:
         xfer_in[xfer_len] = 0;
@@ -572,6 +576,16 @@ static void send_reply(void)
     f[0] = 0x31; f[1] = 0;
     f[2] = first >> 24; f[3] = first >> 16; f[4] = first >> 8; f[5] = first;
     xfer_frame(f, 6);
+    if (reply_type == 2 || reply_type == 3) {
+        /* a snapshot: the clock sends it, throttle x 4 frames every 10 ms */
+        free(stream);
+        stream = reply;
+        stream_len = reply_len;
+        stream_sent = 0;
+        stream_seq = 1;
+        reply = NULL;
+        return;
+    }
     while (sent < reply_len) {
         int n = reply_len - sent < 6 ? reply_len - sent : 6;
         if (block && sent > 0 && sent % block == 0 && seq != 0) {
@@ -600,6 +614,8 @@ static void on_transfer(const uint8_t *d)
     switch (d[0]) {
     case 0x31:
         free(xfer_in);
+        free(stream);
+        stream = NULL;
         xfer_type = d[1];
         xfer_len = (d[2] << 24) | (d[3] << 16) | (d[4] << 8) | d[5];
         xfer_got = 0;
@@ -692,7 +708,29 @@ static void module_receive(const uint8_t *m, int len)
     }
 }
 
-/* ---------- the clock: reboot, DM1 broadcast, periodic messages ---------- */
+/* ---------- the clock: reboot, DM1 broadcast, periodic messages, snapshots ---------- */
+
+static void stream_step(void)
+{
+    uint8_t f[8];
+    for (int k = 0; k < stream_rate && stream_sent < stream_len; k++) {
+        int n = stream_len - stream_sent < 6 ? stream_len - stream_sent : 6;
+        memset(f, 0xFF, 8);
+        f[0] = 0x31;
+        f[1] = (uint8_t)stream_seq;
+        memcpy(f + 2, stream + stream_sent, n);
+        xfer_frame(f, 8);
+        stream_sent += n;
+        stream_seq = stream_seq >= 254 ? 1 : stream_seq + 1;
+    }
+    if (stream_sent >= stream_len) {
+        f[0] = 0x31;
+        f[1] = 0xFF;
+        xfer_frame(f, 2);
+        free(stream);
+        stream = NULL;
+    }
+}
 
 static void *clock_thread(void *arg)
 {
@@ -716,6 +754,8 @@ static void *clock_thread(void *arg)
                 send_long(0xFECA, 0xFF, dm, build_dm("dtc_active.txt", dm));
             }
         }
+        if (stream)
+            stream_step();
         for (int i = 0; i < MAX_CLIENTS; i++)
             for (int k = 0; clients[i].used && k < MAX_PERIODIC; k++) {
                 periodic_t *p = &clients[i].periodic[k];
