@@ -588,7 +588,9 @@ static void send_reply(void)
     }
     while (sent < reply_len) {
         int n = reply_len - sent < 6 ? reply_len - sent : 6;
-        if (block && sent > 0 && sent % block == 0 && seq != 0) {
+        if (block && block - sent % block < n)
+            n = block - sent % block;   /* a block ends on its own frame */
+        if (block && sent > 0 && sent % block == 0) {
             int rest = reply_len - sent < block ? reply_len - sent : block;
             uint8_t e[2] = { 0x31, 0xFF };
             xfer_frame(e, 2);

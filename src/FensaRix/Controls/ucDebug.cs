@@ -122,7 +122,9 @@ namespace FensaRix.Controls
                 string sData = "";
                 if (!m_bFromFile)
                 {
-                    sData = txtCommand.Text;
+                    // Every line break as CR LF, which the splitter below cuts off (a TextBox
+                    // outside Windows breaks lines with LF alone).
+                    sData = txtCommand.Text.Replace("\r\n", "\n").Replace("\n", "\r\n");
                 }
                 else
                 {
