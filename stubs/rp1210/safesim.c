@@ -82,6 +82,8 @@ static int reply_len, reply_type;
 static int reboot_after_reply;        /* "reboot" answers first, then reboots */
 static uint8_t *stream;              /* snapshot going out at the pace of its throttle */
 static int stream_len, stream_sent, stream_seq, stream_rate;
+static int sender = -1, stream_client = -1;  /* the client whose frame the module is handling;
+                                               a snapshot stops when its client disconnects */
 static uint8_t *tp_data;             /* transport protocol transfer to the tester */
 static int tp_len;
 static uint32_t tp_pgn;
@@ -399,11 +401,13 @@ static void xfer_ack(int code)
     xfer_frame(a, 3);
 }
 
+/* The answer to the next 0x34 request; no data (a stored file, a file the module lacks) is an
+ * empty answer. */
 static void set_reply(uint8_t *data, int len)
 {
     free(reply);
-    reply = data;
-    reply_len = len;
+    reply = data ? data : malloc(1);
+    reply_len = data ? len : 0;
 }
 
 static void set_text_reply(const char *text)
@@ -583,6 +587,7 @@ static void send_reply(void)
         stream_len = reply_len;
         stream_sent = 0;
         stream_seq = 1;
+        stream_client = sender;
         reply = NULL;
         return;
     }
@@ -658,7 +663,8 @@ static void on_transfer(const uint8_t *d)
             uint8_t none[2] = { 0x31, 0x01 };
             xfer_frame(none, 2);
         }
-        set_reply(NULL, 0);
+        free(reply);
+        reply = NULL;
         if (reboot_after_reply) {
             reboot_after_reply = 0;
             reboot();
@@ -814,6 +820,10 @@ short RP1210_ClientDisconnect(short id)
     }
     free(clients[id].q);
     memset(&clients[id], 0, sizeof clients[id]);
+    if (stream && stream_client == id) {
+        free(stream);
+        stream = NULL;
+    }
     pthread_cond_broadcast(&cv);
     pthread_mutex_unlock(&mu);
     return 0;
@@ -828,7 +838,9 @@ short RP1210_SendMessage(short id, const uint8_t *msg, short len, short notify, 
         return ERR_MESSAGE_TOO_LONG;
     pthread_mutex_lock(&mu);
     bus_send(id, msg[0] | (msg[1] << 8) | (msg[2] << 16), msg[3] & 7, msg[4], msg[5], msg + 6, len - 6);
+    sender = id;
     module_receive(msg, len);
+    sender = -1;
     pthread_mutex_unlock(&mu);
     return 0;
 }

@@ -73,6 +73,7 @@ namespace FensaRix.Tests
             Image before = Picture.Image;
             Module("3", 0);
             Field<ComboBox>(images, "cboQuality").SelectedIndex = 4;
+            SAfeImage.SAfeImages.CurrentBytes = 0;
             Click(images, "bnGetSnapshot_Click");
             Assert.True(Pump(() => SAfeImage.SAfeImages.CurrentBytes > 0, 10000));
             Click(images, "bnCancel_Click");

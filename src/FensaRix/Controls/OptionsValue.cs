@@ -68,18 +68,18 @@ namespace FensaRix.Controls
 
             lblTitle = new Label();
             lblTitle.Text = title;
-            lblTitle.SetBounds(0, 4, 300, 20);
+            lblTitle.SetBounds(0, 4, 320, 20);
             lblCurrent = new Label();
             lblCurrent.Text = currentText;
-            lblCurrent.SetBounds(305, 4, 180, 20);
+            lblCurrent.SetBounds(326, 4, 150, 20);
             this.Controls.Add(lblTitle);
             this.Controls.Add(lblCurrent);
-            this.Size = new System.Drawing.Size(700, 26);
+            this.Size = new System.Drawing.Size(636, 26);
         }
 
         private void AddEditor(Control pEditor)
         {
-            pEditor.SetBounds(490, 2, 200, 21);
+            pEditor.SetBounds(481, 2, 150, 21);
             this.Controls.Add(pEditor);
         }
 

@@ -1064,7 +1064,7 @@ namespace FensaRix.Controls
                     int iMaxVal = 0;
 
                     StringBuilder szBuf1 = new StringBuilder();
-                    szBuf1.Length = 512;
+                    szBuf1.Capacity = 512;
 
                     String szTemp;
                     String szItem;
@@ -1392,7 +1392,7 @@ namespace FensaRix.Controls
                     int iMaxVal = 0;
 
                     StringBuilder szBuf1 = new StringBuilder();
-                    szBuf1.Length = 512;
+                    szBuf1.Capacity = 512;
 
                     String szTemp;
                     String szItem;
@@ -1658,7 +1658,7 @@ namespace FensaRix.Controls
                 string szStartByte = "";
                 string szSize = "";
                 StringBuilder szBuf1 = new StringBuilder();
-                szBuf1.Length = 512;
+                szBuf1.Capacity = 512;
                 string szTemp;
                 string szItem;
                 szItem = "ST3_Item";
@@ -1716,7 +1716,7 @@ namespace FensaRix.Controls
                 string szStartByte = "";
                 string szSize = "";
                 StringBuilder szBuf1 = new StringBuilder();
-                szBuf1.Length = 512;
+                szBuf1.Capacity = 512;
                 string szTemp;
                 string szItem;
                 szItem = "Item";
