@@ -25,7 +25,7 @@ namespace FensaRix.Controls
             // 
             // imageList1
             // 
-            // Two blank placeholders (accept, cancel): Mono cannot read or write an ImageListStreamer.
+            // Two blank placeholders (accept, cancel): no ImageListStreamer resource can be made under Mono.
             this.imageList1.Images.Add(new System.Drawing.Bitmap(16, 16));
             this.imageList1.Images.Add(new System.Drawing.Bitmap(16, 16));
             this.imageList1.TransparentColor = System.Drawing.Color.Fuchsia;
