@@ -570,6 +570,18 @@ static void xfer_done(void)
     reply_type = xfer_type;
 }
 
+/* One answer data frame: 31 seq and up to six bytes; seq runs 1..254, then 1. */
+static void data_frame(const uint8_t *data, int n, int *seq)
+{
+    uint8_t f[8];
+    memset(f, 0xFF, 8);
+    f[0] = 0x31;
+    f[1] = (uint8_t)*seq;
+    memcpy(f + 2, data, n);
+    xfer_frame(f, 8);
+    *seq = *seq >= 254 ? 1 : *seq + 1;
+}
+
 /* Sends the waiting answer: 31 00 length(4), 31 seq data.. (seq 1..254, then 1), 31 FF. A text
  * answer over 64000 bytes goes in 64000-byte blocks, each after 31 FF and a 31 00 N header. */
 static void send_reply(void)
@@ -604,13 +616,8 @@ static void send_reply(void)
             xfer_frame(f, 6);
             seq = 1;
         }
-        memset(f, 0xFF, 8);
-        f[0] = 0x31;
-        f[1] = (uint8_t)seq;
-        memcpy(f + 2, reply + sent, n);
-        xfer_frame(f, 8);
+        data_frame(reply + sent, n, &seq);
         sent += n;
-        seq = seq >= 254 ? 1 : seq + 1;
     }
     f[0] = 0x31; f[1] = 0xFF;
     xfer_frame(f, 2);
@@ -723,13 +730,8 @@ static void stream_step(void)
     uint8_t f[8];
     for (int k = 0; k < stream_rate && stream_sent < stream_len; k++) {
         int n = stream_len - stream_sent < 6 ? stream_len - stream_sent : 6;
-        memset(f, 0xFF, 8);
-        f[0] = 0x31;
-        f[1] = (uint8_t)stream_seq;
-        memcpy(f + 2, stream + stream_sent, n);
-        xfer_frame(f, 8);
+        data_frame(stream + stream_sent, n, &stream_seq);
         stream_sent += n;
-        stream_seq = stream_seq >= 254 ? 1 : stream_seq + 1;
     }
     if (stream_sent >= stream_len) {
         f[0] = 0x31;
