@@ -507,8 +507,8 @@ static void vdr_chunk(const uint8_t *d, int len)
     char path[300];
     int size, chunk = (d[1] << 8) | d[2], off = chunk * 253, n, packets;
     uint8_t *data, frame[8], st[3] = { 0x33, 0xFF, 2 };
-    snprintf(path, sizeof path, "nand/%.250s", base_name((const char *)d + 3));
-    data = load(path, &size);
+    snprintf(path, sizeof path, "nand/%.250s", len > 3 ? base_name((const char *)d + 3) : "");
+    data = len > 3 ? load(path, &size) : NULL;
     if (!data || off > size || (off == size && size > 0)) {
         st[2] = data ? 1 : 2;   /* past the end of the file, or no such file */
         xfer_frame(st, 3);
@@ -550,7 +550,6 @@ static void xfer_done(void)
         set_reply(NULL, 0);
         break;
     case 1:
-        xfer_in[xfer_len] = 0;
         text_command((char *)xfer_in);
         break;
     case 2:
@@ -562,7 +561,6 @@ static void xfer_done(void)
         stream_rate = 4 * (xfer_len > 1 && xfer_in[1] > 0 ? xfer_in[1] : 1);
         break;
     case 4:
-        xfer_in[xfer_len] = 0;
         data = load(base_name((char *)xfer_in), &len);
         set_reply(data, data ? len : 0);
         break;
@@ -656,6 +654,7 @@ static void on_transfer(const uint8_t *d)
             return;
         }
         xfer_ack(0);
+        xfer_in[xfer_len] = 0;
         if (xfer_type == 5)
             vdr_chunk(xfer_in, xfer_len);
         else
