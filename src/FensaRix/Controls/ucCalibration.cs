@@ -39,7 +39,6 @@ namespace FensaRix.Controls
 
         /// <summary>
         /// Starts at the desktop and is replaced by the last folder picked in SaveCal or LoadCal.
-        /// It is also the working directory for calpick.exe.
         /// </summary>
         private string strFolderLocation = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 
@@ -47,7 +46,6 @@ namespace FensaRix.Controls
 
         public bool m_bHwConnected;
 
-        System.Diagnostics.Process process;
         #region " Events and Handlers "
         public event DisplayControlErrorDelegate DisplayControlError;
         void ShowError(string pText)
@@ -122,25 +120,6 @@ namespace FensaRix.Controls
         }
 
 
-
-        private void Proc_Exited(object sender, EventArgs e)
-        {
-            if (this.InvokeRequired)
-            {
-                // Process.Exited is raised on a thread-pool thread, so the button update is
-                // marshalled to the UI thread.
-                this.Invoke((Action)(() => ProcessExited()));
-            }
-            else
-            {
-                ProcessExited();
-            }
-        }
-
-        private void ProcessExited()
-        {
-            bnEditCal.Enabled = true;
-        }
 
         void SetHwConnected(bool bHwConnected)
         {
