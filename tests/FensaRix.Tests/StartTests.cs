@@ -26,7 +26,35 @@ namespace FensaRix.Tests
                 Assert.True(SAfeData.Data.CheckLimitedVersion());
             }
         }
-    
+
+        [Fact]
+        public void TabsStayWhileAPageTalksToTheModule()
+        {
+            using (Mutex launcher = new Mutex(false, "{82F1091B-CA75-43BD-B1E1-C870612D5A57}"))
+            using (frmMain form = new frmMain(new string[0]))
+            using (Boxes boxes = new Boxes())
+            {
+                form.Show();
+                TabControl tabs = (TabControl)form.Controls.Find("tcMain", true)[0];
+                ucVDR vdr = (ucVDR)form.Controls.Find("ucVDR1", true)[0];
+                Assert.Equal(1, tabs.SelectedIndex);
+                Call(vdr, "SetHwConnected", true);
+                for (int i = 1; i <= 2; i++)
+                {
+                    tabs.SelectedIndex = 0;
+                    Assert.True(Pump(() => boxes.Count == i, 3000));
+                    Assert.Equal(1, tabs.SelectedIndex);
+                    Assert.True(tabs.TabPages[1].Visible);
+                    Assert.False(tabs.TabPages[0].Visible);
+                }
+                Assert.StartsWith("CAN communication is in progress", boxes.Texts[1]);
+                Call(vdr, "SetHwConnected", false);
+                tabs.SelectedIndex = 0;
+                Assert.Equal(0, tabs.SelectedIndex);
+                Assert.True(tabs.TabPages[0].Visible);
+                Assert.Equal(2, boxes.Count);
+            }
+        }
 
         [Fact]
         public void AdapterListComesFromTheWindowsFolderAndIsSavedInConfigIni()

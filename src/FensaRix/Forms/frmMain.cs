@@ -126,10 +126,6 @@ namespace FensaRix.Forms
                 this.Text = "OnLane Video    v" + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
             }
         }
-        /***************************************************************************
-         * Toggle used on tab page selection validation
-          ***************************************************************************/
-        private static int m_iCheck = 0;
         /// <summary>
         /// Built from the working directory when the class is first used, not from the executable's
         /// folder. The constructor writes the edition here before the form loads.
@@ -322,38 +318,29 @@ namespace FensaRix.Forms
          ***************************************************************************/
         private void tcMain_Selecting(object sender, TabControlCancelEventArgs e)
         {
-            // While any page is talking to the hardware, switching pages is undone rather than
-            // allowed.
+            // While any page is talking to the hardware, every switch is warned of and cancelled,
+            // so the page being left stays in front with its header.
             if (GetConnectedStatus())
             {
-                // m_iCheck alternates between 0 and 1. A pass with 0 warns and switches back to
-                // prvTCindex. The next pass, which the switch back itself can raise, only resets
-                // the flag to 0, so the user is not warned twice.
-                if (m_iCheck == 0)/***************************************************************************
-                 * Count increment 
+                String sTitle = "FensaRix";
+                // The message title follows SAfeData's own limited-version check, not
+                // m_enumVersion.
+                if (SAfeData.Data.CheckLimitedVersion())
+                {/***************************************************************************
+                 * Display Version as OnlaneVideo For limited version
                 ***************************************************************************/
-                {
-                    m_iCheck++;
-                    String sTitle = "FensaRix";
-                    // The message title follows SAfeData's own limited-version check, not
-                    // m_enumVersion.
-                    if (SAfeData.Data.CheckLimitedVersion())
-                    {/***************************************************************************
-                     * Display Version as OnlaneVideo For limited version
-                    ***************************************************************************/
-                        sTitle = "OnLane Video";
-                    }/***************************************************************************
-                     * Message Box is displayed if connection is in progress
-                     ***************************************************************************/
-                    MessageBox.Show("CAN communication is in progress, Please wait for it to complete (or)" +
-                        " 'Stop' the communication to switch between other Tabs", sTitle,
-                    MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                    tcMain.SelectedIndex = prvTCindex;/***************************************************************************
-                     * Return to the previously selected tab page
-                    ***************************************************************************/
-                }
-                else
-                    m_iCheck = 0;
+                    sTitle = "OnLane Video";
+                }/***************************************************************************
+                 * Message Box is displayed if connection is in progress
+                 ***************************************************************************/
+                MessageBox.Show("CAN communication is in progress, Please wait for it to complete (or)" +
+                    " 'Stop' the communication to switch between other Tabs", sTitle,
+                MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                e.Cancel = true;/***************************************************************************
+                 * Stay on the tab page being left. Mono marks the clicked header while the
+                 * message is shown and does not repaint it when the change is cancelled.
+                ***************************************************************************/
+                tcMain.Invalidate();
             }
         }
         /***************************************************************************
