@@ -301,18 +301,6 @@ namespace FensaRix.Forms
         }
         #endregion
         
-        /// <summary>
-        /// Updated only after a change is committed. Selecting fires before the change, so this
-        /// still holds the page being left.
-        /// </summary>
-        private int prvTCindex;
-        /***************************************************************************
-         * Function stores the index of the selected tab page
-         ***************************************************************************/
-        private void tcMain_SelectedIndexChanged(object sender, EventArgs e)
-        {
-            prvTCindex = tcMain.SelectedIndex;
-        }
         /***************************************************************************
          * Function prevents tab switching while a connection is in progress
          ***************************************************************************/
