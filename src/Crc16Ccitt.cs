@@ -15,8 +15,9 @@ public class Crc16Ccitt
 
         for (int i = 0; i < bytes.Length; ++i)
         {
-            // One table lookup per input byte, indexed by the low byte of crc xor the data byte.
-            crc = (ushort)((crc >> 8) ^ table[(crc ^ bytes[i]) & 0xff]);
+            // One table lookup per input byte, indexed by the high byte of crc xor the data byte,
+            // as the MSB-first table is built.
+            crc = (ushort)((crc << 8) ^ table[((crc >> 8) ^ bytes[i]) & 0xff]);
         }
 
         return crc;

@@ -44,6 +44,7 @@ internal class File32
     private const uint FILE_SHARE_READ = 0x00000001;
     private const uint FILE_SHARE_WRITE = 0x00000002;
     private const uint FILE_SHARE_DELETE = 0x00000004;
+    private static readonly IntPtr INVALID_HANDLE_VALUE = new IntPtr(-1);
 
     #endregion
 
@@ -53,9 +54,11 @@ internal class File32
 
     public static string[] ReadAllLines(string FileName)
     {
-        // OPEN_ALWAYS creates the file when it is missing, so reading a missing path leaves an
-        // empty file behind and yields no lines.
-        IntPtr tempHandle = CreateFile(FileName, File32.GENERIC_READ | File32.GENERIC_WRITE, File32.FILE_SHARE_READ | File32.FILE_SHARE_WRITE | File32.FILE_SHARE_DELETE, 0, File32.OPEN_ALWAYS, File32.GENERIC_ALL, 0);
+        // Read access to an existing file only, so a read-only file can be read and a missing
+        // path is not created; a file that can't be opened throws.
+        IntPtr tempHandle = CreateFile(FileName, File32.GENERIC_READ, File32.FILE_SHARE_READ | File32.FILE_SHARE_WRITE | File32.FILE_SHARE_DELETE, 0, File32.OPEN_EXISTING, File32.GENERIC_ALL, 0);
+        if (tempHandle == File32.INVALID_HANDLE_VALUE)
+            throw new System.IO.IOException("Unable to open " + FileName);
 
         List<Byte> tempList = new List<Byte>();
         Byte[] buffer = new Byte[1000];
@@ -84,7 +87,10 @@ internal class File32
 
     public static Byte[] ReadAllBytes(string FileName)
     {
-        IntPtr tempHandle = CreateFile(FileName, File32.GENERIC_READ | File32.GENERIC_WRITE, File32.FILE_SHARE_READ | File32.FILE_SHARE_WRITE | File32.FILE_SHARE_DELETE, 0, File32.OPEN_ALWAYS, File32.GENERIC_ALL, 0);
+        // As in ReadAllLines: an existing file, opened for reading.
+        IntPtr tempHandle = CreateFile(FileName, File32.GENERIC_READ, File32.FILE_SHARE_READ | File32.FILE_SHARE_WRITE | File32.FILE_SHARE_DELETE, 0, File32.OPEN_EXISTING, File32.GENERIC_ALL, 0);
+        if (tempHandle == File32.INVALID_HANDLE_VALUE)
+            throw new System.IO.IOException("Unable to open " + FileName);
 
         List<Byte> tempList = new List<Byte>();
         Byte[] buffer = new Byte[1000];

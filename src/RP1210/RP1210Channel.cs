@@ -235,10 +235,10 @@ namespace RP1210
             //create proc to main dll function
             if (ptrDLL != IntPtr.Zero)
             {
-                // Connect never calls FreeLibrary, so its reference keeps the driver loaded. The
+                // A successful connect keeps its reference, so the driver stays loaded. The
                 // LoadLibrary/FreeLibrary pairs in the other methods only raise and lower the
-                // count around it. Freeing here could drop the count to zero and unload the driver
-                // between calls.
+                // count around it. Freeing it could drop the count to zero and unload the driver
+                // between calls; only a failed connect gives its reference back.
                 IntPtr method = NativeMethods.GetProcAddress(ptrDLL, "RP1210_ClientConnect");
                 if (method != IntPtr.Zero)
                 {
@@ -256,6 +256,8 @@ namespace RP1210
                         return RP1210ErrorCode.ERR_SUCCESS;
                     }
                 }
+                // A failed connect keeps no client, so its reference is given back.
+                NativeMethods.FreeLibrary(ptrDLL);
             }
             return (RP1210ErrorCode)result;
         }
@@ -618,18 +620,18 @@ namespace RP1210
             /* Visual values (10ms, 50ms) cause Vector to disconnect */
             for(ind = 255; ind > 0; ind--)
             {
-                // Divisors are tried from 255 down, and the first that gives a quotient of 1..255
-                // wins, so the product of the two bytes never exceeds the clamped value. 1000
-                // gives {3, 255} (765), 100 gives {1, 100}, and 32767 gives {128, 255} (32640). A
-                // match always exists, so the bytes are never both zero.
+                // Divisors are tried from 255 down; of the pairs with a quotient of 1..255 the one
+                // whose product comes nearest the clamped value, never above it, wins, and an
+                // exact product ends the search. 1000 gives {4, 250}, 100 gives {1, 100}, and
+                // 32767 gives {151, 217}. A match always exists, so the bytes are never both zero.
                 X = arg / (ind);
                 if(X < 256)
                 {
-                    if(X > 0)
+                    if(X > 0 && X * ind > byTimout[0] * byTimout[1])
                     {
                         byTimout[0] = (byte)X;
                         byTimout[1] = (byte)ind;
-                        break;
+                        if (X * ind == arg) break;
                     }
                 }
             }

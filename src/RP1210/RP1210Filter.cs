@@ -257,6 +257,11 @@ namespace RP1210
 					Array.Copy(prvCANMask, 0, vData, 1, 4);
 					Array.Copy(prvCANHeader, 0, vData, 5, 4);
 					vRetVal = prvChannel.Command(RP1210CommandCodes.RP1210_CMD_SET_MESSAGE_FILTERING_FOR_CAN, vData);
+					if ((int)vRetVal > 0x7F)
+					{
+						prvIsActive = false;
+						return vRetVal;
+					}
 					break;
 				case FilterType.ISO15765:
 					vData = new byte[1];

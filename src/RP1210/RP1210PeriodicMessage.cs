@@ -136,7 +136,8 @@ namespace RP1210
 				prvIsActive = false;
 				return vRetVal;
 			}
-			// Stop removes the entry by this ID.
+			// The adapter writes the new entry's index over the first data byte; Stop removes the
+			// entry by this ID.
 			prvID = vData[0];
 
 			prvIsActive = true;

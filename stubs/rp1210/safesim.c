@@ -475,7 +475,7 @@ static void text_command(char *cmd)
 }
 
 /* Type-0 container: 01 06 len(4) name\0 contents crc(2, high first) over 06..contents, by the
- * same table-driven CRC (polynomial 0x1021, from 0) as the program's Crc16Ccitt. */
+ * CRC-16/CCITT as the program's Crc16Ccitt computes it (polynomial 0x1021, MSB first, from 0). */
 static int store_container(const uint8_t *d, int len)
 {
     uint16_t table[256], crc = 0;
@@ -489,7 +489,7 @@ static int store_container(const uint8_t *d, int len)
         table[i] = t;
     }
     for (int i = 1; i < len - 2; i++)
-        crc = (uint16_t)((crc >> 8) ^ table[(crc ^ d[i]) & 0xFF]);
+        crc = (uint16_t)((crc << 8) ^ table[((crc >> 8) ^ d[i]) & 0xFF]);
     if (((crc >> 8) & 0xFF) != d[len - 2] || (crc & 0xFF) != d[len - 1])
         return 0;
     n = (d[2] << 24) | (d[3] << 16) | (d[4] << 8) | d[5];

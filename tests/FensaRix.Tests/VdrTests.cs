@@ -16,6 +16,8 @@ namespace FensaRix.Tests
         {
             Out = Path.Combine(Work, "vdr-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Out);
+            // The download threads hand their label and list updates to the control's thread.
+            Assert.NotEqual(IntPtr.Zero, vdr.Handle);
         }
 
         public override void Dispose()

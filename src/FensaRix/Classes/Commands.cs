@@ -79,12 +79,14 @@ namespace FensaRix.Classes
 			}
 			ldRetCode = tmpConn.Connect();
 			if (ldRetCode != RP1210ErrorCode.ERR_SUCCESS) {
+				WriteLog("Unable to connect to J1939 bus");
 				return;
 			}
 			tmpData = null;
 			ldRetCode = tmpConn.Command(RP1210CommandCodes.RP1210_CMD_SET_ALL_FILTER_STATES_TO_PASS, tmpData);
 			if (ldRetCode != RP1210ErrorCode.ERR_SUCCESS) {
 				tmpConn.Disconnect();
+				WriteLog("Unable to configure filtering for J1939");
 				return;
 			}
 			//RP1210 timeout to specific time
@@ -94,6 +96,7 @@ namespace FensaRix.Classes
 			ldRetCode = tmpConn.Command(RP1210CommandCodes.RP1210_CMD_SET_BLOCKING_TIMEOUT, tmpData);
 			if (ldRetCode != RP1210ErrorCode.ERR_SUCCESS) {
 				tmpConn.Disconnect();
+				WriteLog("Unable to configure blocking timeout for RP1210 device");
 				return;
 			}
 
@@ -127,6 +130,7 @@ namespace FensaRix.Classes
 			ldRetCode = tmpConn.Write(tmpCommand, false);
 			if (ldRetCode != RP1210ErrorCode.ERR_SUCCESS) {
 				tmpConn.Disconnect();
+				WriteLog("Unable to transmit start packet to module");
 				return;
 			}
 			//------------
@@ -135,14 +139,17 @@ namespace FensaRix.Classes
 
 			if (tmpResponse == null) {
                 tmpConn.Disconnect();
+				WriteLog("Invalid response from module (start transfer)");
 				return;
 			}
 			if (tmpResponse[10] != 0x31 | tmpResponse[11] != 0xFF) {
 				tmpConn.Disconnect();
+				WriteLog("Invalid response data from module (start transfer)");
 				return;
 			}
 			if (tmpResponse[12] != 00) {
 				tmpConn.Disconnect();
+				WriteLog("Module rejected start packet");
 				return;
 			}
 			lSeqNum = 0;
@@ -151,6 +158,7 @@ namespace FensaRix.Classes
 			while (stuffed < length) {
 				//force exit program when close
 				if (Commands.bDebugExitFlag == false) {
+					tmpConn.Disconnect();
 					return;
 				}
 				tmpCommand[0] = 0;
@@ -179,6 +187,7 @@ namespace FensaRix.Classes
 				ldRetCode = tmpConn.Write(tmpCommand, false);
 				if (ldRetCode != RP1210ErrorCode.ERR_SUCCESS) {
 					tmpConn.Disconnect();
+					WriteLog("Unable to transmit data packet to module");
 					return;
 				}
 				//read response from server here..
@@ -186,14 +195,17 @@ namespace FensaRix.Classes
 
 				if (tmpResponse == null) {
                     tmpConn.Disconnect();
+					WriteLog("Invalid response from module (transfer data)");
 					return;
 				}
 				if (tmpResponse[10] != 0x31 | tmpResponse[11] != 0xFF) {
 					tmpConn.Disconnect();
+					WriteLog("Invalid response data from module (transfer data)");
 					return;
 				}
 				if (tmpResponse[12] != 00) {
 					tmpConn.Disconnect();
+					WriteLog("Module rejected transfer data packet");
 					return;
 				}
 				lSeqNum++;
@@ -221,19 +233,23 @@ namespace FensaRix.Classes
 			ldRetCode = tmpConn.Write(tmpCommand, false);
 			if (ldRetCode != RP1210ErrorCode.ERR_SUCCESS) {
                 tmpConn.Disconnect();
+				WriteLog("Unable to transmit termination packet to module");
 				return;
 			}                                             
 			tmpResponse = Commands.ReadData(tmpConn);
 			if (tmpResponse == null) {
                 tmpConn.Disconnect();
+				WriteLog("Invalid response from module (end transfer)");
 				return;
 			}
 			if (tmpResponse[10] != 0x31 | tmpResponse[11] != 0xFF) {
 				tmpConn.Disconnect();
+				WriteLog("Invalid response data from module (end transfer)");
 				return;
 			}
 			if (tmpResponse[12] != 00) {
 				tmpConn.Disconnect();
+				WriteLog("Module rejected termination packet");
 				return;
 			}
 			//Request the response from module..
@@ -255,20 +271,24 @@ namespace FensaRix.Classes
             ldRetCode = tmpConn.Write(tmpCommand, false);
 			if (ldRetCode != RP1210ErrorCode.ERR_SUCCESS) {
                 tmpConn.Disconnect();
+				WriteLog("Unable to request response from module");
 				return;
 			}
 			tmpResponse = Commands.ReadData(tmpConn);
 			//ensure there's a response to proceed
 			if (tmpResponse == null) {
                 tmpConn.Disconnect();
+				WriteLog("Invalid response from module (get response)");
 				return;
 			}
 			if (tmpResponse[10] != 0x31) {
                 tmpConn.Disconnect();
+				WriteLog("Invalid response data from module (get response)");
 				return;
 			}
 			if (tmpResponse[11] != 0) {
 				tmpConn.Disconnect();
+				WriteLog("No response data sent from module");
 				return;
 			}
             //count tells length of response from module
@@ -295,6 +315,7 @@ namespace FensaRix.Classes
                 //force exit program when close
                 if (Commands.bDebugExitFlag == false)
                 {
+                    tmpConn.Disconnect();
                     return;
                 }
 
@@ -314,7 +335,8 @@ namespace FensaRix.Classes
                 if (rxData[11] == 0xFF)
                 {
                     //last packet
-                    if ((stuffed % packetWithOffsetEvery) == 0)
+                    // A reply of no bytes ends here too; only a full block is followed by another.
+                    if (stuffed != 0 && (stuffed % packetWithOffsetEvery) == 0)
                     {
                         lLen = 0;
                         lSeqNum = 0;
@@ -380,6 +402,7 @@ namespace FensaRix.Classes
             //we did not receive all the messages
 			if (packet_lost) {
 				tmpConn.Disconnect();			
+				WriteLog("One or more response packets were lost");
 				return;
 			}
             //close RP1210 channel
@@ -511,6 +534,7 @@ namespace FensaRix.Classes
 			while (stuffed < length) {
 				//force exit program when close
 				if (Commands.bDebugExitFlag == false) {
+					tmpConn.Disconnect();
 					return;
 				}
 				tmpCommand[0] = 0;
@@ -662,6 +686,7 @@ namespace FensaRix.Classes
 			while (true) {
 				//force exit program when close
 				if (Commands.bDebugExitFlag == false) {
+					tmpConn.Disconnect();
 					return;
 				}
 				tmpResponse = Commands.ReadData(tmpConn);

@@ -63,9 +63,8 @@ namespace FensaRix.Classes
             byte[] response = new byte[0];
             Commands.Send(4, CalibFileName, ref response);
 
-            File32 outFileBytes = new File32(outFile);
-            outFileBytes.Write(response, 0, response.Length);
-            outFileBytes.Close();
+            // Written whole, so nothing of a longer calib.bin fetched before stays behind.
+            File32.WriteAllBytes(outFile, response);
 
             // Returns the temp folder without its trailing separator, not the path of the
             // calib.bin written inside it.
@@ -74,8 +73,9 @@ namespace FensaRix.Classes
         }
         public byte[] GetCalibDotBinAsByteArray()
         {
+            // GetCalibDotBin gives the folder it wrote calib.bin into.
             string calibFile = GetCalibDotBin();
-            return ASCIIEncoding.ASCII.GetBytes(calibFile);
+            return File32.ReadAllBytes(calibFile + "\\" + CalibFileName);
         }
 
         public void SetCalibDotBin(string file)

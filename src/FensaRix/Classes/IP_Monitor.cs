@@ -78,7 +78,9 @@ namespace FensaRix.Classes
 
         protected virtual void MakeVisable(EventArgs e)
         {
-            OnWakeup(this, e);
+            // Raised on a thread-pool thread when calpick exits; with no handler attached it does
+            // nothing.
+            if (OnWakeup != null) OnWakeup(this, e);
         }
 
         public bool KeepRunning
@@ -92,13 +94,15 @@ namespace FensaRix.Classes
                 {
                     try
                     {
-                        CaptureThread.Abort();
+                        if (CaptureThread != null) CaptureThread.Abort();
                         socket.Disconnect(true);                        
                     }
                     catch { }
                     try
                     {                        
-                        t.Abort();
+                        // The server thread itself (the exit command, a closed connection) is not
+                        // aborted, so it goes on to its own cleanup after the loop.
+                        if (t != Thread.CurrentThread) t.Abort();
                         server.Stop();
                     }
                     catch { }
@@ -145,17 +149,20 @@ namespace FensaRix.Classes
         public void Start()
         {
             Proc = new Process();
+            // Without it Exited is never raised.
+            Proc.EnableRaisingEvents = true;
             Proc.Exited += Proc_Exited;
-            // Accepts only local connections, on port 44793.
-            server = new TcpListener(IPAddress.Loopback, 44793);
-            try { server.Stop(); }
-            catch { }
             try
             {
-                // A previous server thread is aborted before a new one starts.
+                // A previous server thread is aborted, and its listener stopped, before a new one
+                // starts.
                 if (t != null && t.IsAlive) t.Abort();
             }
             catch { }
+            try { server.Stop(); }
+            catch { }
+            // Accepts only local connections, on port 44793.
+            server = new TcpListener(IPAddress.Loopback, 44793);
             t = new Thread(new ThreadStart(running));
             // Background, so it does not keep the process alive on its own.
             t.IsBackground = true;
@@ -225,11 +232,22 @@ namespace FensaRix.Classes
                 // The listener starts before calpick so the tool can connect; AcceptSocket blocks
                 // until a client does.
                 server.Start();
-                Proc.Start();
+                try
+                {
+                    Proc.Start();
+                }
+                catch (Exception)
+                {
+                    // A missing or broken calpick.exe ends the session, which gives the edit
+                    // button back.
+                    StatusChange(new StatusChangeEventArgs("Unable to run calPick.exe.", 100, 100, true));
+                    KeepRunning = false;
+                    return;
+                }
                 socket = server.AcceptSocket();
                 string ip_addr = socket.RemoteEndPoint.ToString();
                 // Non-blocking so the loop below keeps returning to check KeepRunning; while no
-                // data waits, Receive throws and the catch swallows it.
+                // data waits, Receive throws WouldBlock and the catch passes over it.
                 socket.Blocking = false;
             }
             while (KeepRunning)
@@ -238,13 +256,32 @@ namespace FensaRix.Classes
                 {
                     Byte[] header = new byte[4];
                     int ret_val = socket.Receive(header);
-                    // Only a non-empty read is passed on as a command header.
-                    if (ret_val > 0) ProcessCommand(header, socket);
+                    // A read of 0 bytes means calpick closed the connection. Otherwise the rest of
+                    // a header split across reads is waited for, and the command is answered, on
+                    // the blocking socket, so every byte of a reply goes out.
+                    if (ret_val == 0)
+                    {
+                        KeepRunning = false;
+                    }
+                    else
+                    {
+                        socket.Blocking = true;
+                        ReceiveAll(socket, header, ret_val);
+                        ProcessCommand(header, socket);
+                        socket.Blocking = false;
+                    }
+                }
+                catch (SocketException e)
+                {
+                    // A reset or broken connection ends the session.
+                    if (e.SocketErrorCode != SocketError.WouldBlock) KeepRunning = false;
                 }
                 catch { }
             }
-            if (socket != null) socket.Disconnect(true);
+            if (socket != null) socket.Close();
             server.Stop();
+            // The session's calpick process was killed above; its handles go with it.
+            Proc.Dispose();
         }
         byte[] TheImage;
 
@@ -406,11 +443,25 @@ namespace FensaRix.Classes
             // Get an int32 from the socket
             Byte[] bGet = new byte[4];
 
-            s.Receive(bGet);
+            ReceiveAll(s, bGet, 0);
 
             // Big-endian decode matching Int32ToByteArray: 00 00 04 D3 gives 0x4D3.
             int size = (((int)bGet[3]) + ((int)bGet[2] << 8) + ((int)bGet[1] << 16) + ((int)bGet[0] << 24));
             return size;
+        }
+
+        /// <summary>
+        /// Fills the buffer from the blocking socket, after the count bytes already in it; a
+        /// closed connection throws.
+        /// </summary>
+        private void ReceiveAll(Socket s, byte[] b, int count)
+        {
+            while (count < b.Length)
+            {
+                int got = s.Receive(b, count, b.Length - count, SocketFlags.None);
+                if (got == 0) throw new SocketException((int)SocketError.ConnectionReset);
+                count += got;
+            }
         }
 
     }

@@ -46,12 +46,14 @@ namespace FensaRix.Classes
 				br.CenterPoint = new PointF(point.X + size.Width, (point.Y + size.Height) / 2);
 				Color[] colors = { Color.White, Color.White, Color.Black, Color.Black };
 				// The white-to-black step sits at the edge, as a fraction of the text width.
-				float[] positions = { 0.0f, (float)(r.Width - (int)point.X) / (float)size.Width, (float)(r.Width - (int)point.X) / (float)size.Width + 0.01f, 1.0f };
+				// The step is kept inside the text, at most 1.0, when the edge nears its right end.
+				float[] positions = { 0.0f, (float)(r.Width - (int)point.X) / (float)size.Width, Math.Min((float)(r.Width - (int)point.X) / (float)size.Width + 0.01f, 1.0f), 1.0f };
 				ColorBlend cb = new ColorBlend();
 				cb.Colors = colors;
 				cb.Positions = positions;
 				br.InterpolationColors = cb;
 				b = br;
+				p.Dispose();
 			}
 			else if (j > size.Width && r.Width > -1)
 			{
@@ -64,12 +66,16 @@ namespace FensaRix.Classes
 			}
 
 			g.DrawString(text, this.Font, b, point);
-			g.Dispose();
+			// The brushes are this method's own; the Graphics is the paint event's, which base
+			// paint and the Paint handlers still use.
+			b.Dispose();
+			BarFillBrush.Dispose();
 		}
 
 		protected override void OnResize(EventArgs e)
 		{
 			this.Invalidate();
+			base.OnResize(e);
 		}
 
 		protected override void OnPaint(PaintEventArgs e)

@@ -196,15 +196,20 @@ namespace FensaRix.Classes
 				return 2;
 			}
 			
-			// Write each line
-			for (dx = 0; dx < lb.Items.Count; dx++)
+			// Write each line; the file is closed even when a write fails.
+			try
 			{
-				s = (string)lb.Items[dx];
-				f.WriteLine(s);
+				for (dx = 0; dx < lb.Items.Count; dx++)
+				{
+					s = (string)lb.Items[dx];
+					f.WriteLine(s);
+				}
 			}
-			
-			// Close
-			f.Close();
+			finally
+			{
+				// Close
+				f.Close();
+			}
 			
 			return 0;
 		}
@@ -233,11 +238,16 @@ namespace FensaRix.Classes
 				return 2;
 			}
 			
-			// Write
-			f.Write(tb.Text);
-			
-			// Close
-			f.Close();
+			// Write; the file is closed even when the write fails.
+			try
+			{
+				f.Write(tb.Text);
+			}
+			finally
+			{
+				// Close
+				f.Close();
+			}
 			
 			return 0;
 		}
@@ -277,13 +287,15 @@ namespace FensaRix.Classes
 		/// </summary>
 		public void			GenPrefix()
 		{
-			Prefix = DateTime.Now.Year.ToString("0000");
-			Prefix += DateTime.Now.Month.ToString("00");
-			Prefix += DateTime.Now.Day.ToString("00");
+			// The clock is read once, so every field comes from the same moment.
+			DateTime now = DateTime.Now;
+			Prefix = now.Year.ToString("0000");
+			Prefix += now.Month.ToString("00");
+			Prefix += now.Day.ToString("00");
 			Prefix += "_";
-			Prefix += DateTime.Now.Hour.ToString("00");
-			Prefix += DateTime.Now.Minute.ToString("00");
-			Prefix += DateTime.Now.Second.ToString("00");
+			Prefix += now.Hour.ToString("00");
+			Prefix += now.Minute.ToString("00");
+			Prefix += now.Second.ToString("00");
 		}
 		
 		/* Load
@@ -304,7 +316,7 @@ namespace FensaRix.Classes
 			
 			try
 			{
-				doc.Load(pPathAndFile);
+				doc.Load(pPathAndFile.Trim());
 			}
 			catch
 			{

@@ -101,9 +101,9 @@ namespace FensaRix.Controls
         }
         private void bnOk_Click(object sender, EventArgs e)
         {
-            if (cboValue.SelectedIndex < 1) { ShowError("Invalid selection."); }
-            // Converts back from combo position. Item 3 gives Index 2, and the placeholder gives
-            // -1.
+            // The placeholder is refused and the control stays open for another choice.
+            if (cboValue.SelectedIndex < 1) { ShowError("Invalid selection."); return; }
+            // Converts back from combo position. Item 3 gives Index 2.
             prvIndex = cboValue.SelectedIndex - 1;
             ControlComplete(true);
             this.Visible = false;

@@ -57,6 +57,11 @@ namespace FensaRix.Controls
 
         public RP1210.RP1210Channel m_tmpConn;
 
+        /// <summary>
+        /// The worker of the current run. One left from a cancelled run stops at its next command.
+        /// </summary>
+        private Thread m_thRun;
+
         #region User Code
 
         public ucDebug()
@@ -167,6 +172,8 @@ namespace FensaRix.Controls
                     // timer has shown the previous response and cleared the flag.
                     while (true)
                     {
+                        // A worker whose run was cancelled and replaced by a new one stops here.
+                        if (m_thRun != Thread.CurrentThread) return;
                         if (!m_bUiFlag)
                         {
                             m_sResponse = "";
@@ -219,13 +226,16 @@ namespace FensaRix.Controls
                             catch //If Error
                             {
                                 // A failed send or sleep leaves this command with no logged
-                                // response.
-                                if (Commands.bDebugExitFlag)
+                                // response and ends the run.
+                                if (Commands.bDebugExitFlag && m_thRun == Thread.CurrentThread)
                                 {
                                     m_bCompleted = true;
                                 }
-                                break;
+                                return;
                             }
+
+                            // Cancelled and replaced by a new run while this command was out.
+                            if (m_thRun != Thread.CurrentThread) return;
 
                             // Control bytes other than CR, LF and tab, and bytes above 126, become
                             // '?' before decoding, so the log receives only printable ASCII.
@@ -330,6 +340,7 @@ namespace FensaRix.Controls
                             bnLoadScript.Enabled = false;
                             Thread th = new Thread(ProcessKeyThreadFunc);
                             th.IsBackground = true;
+                            m_thRun = th;
                             th.Start();
                         }
                         return true;
@@ -595,6 +606,7 @@ namespace FensaRix.Controls
                     bnLoadScript.Enabled = false;
                     Thread th = new Thread(ProcessKeyThreadFunc);
                     th.IsBackground = true;
+                    m_thRun = th;
                     th.Start();
                 }
             }

@@ -189,7 +189,7 @@ namespace FensaRix.Controls
                     // The file is opened only to check that it can be reached and is closed at
                     // once. The return in the catch leaves the method before the final
                     // SelectedIndex assignment, so only the placeholder is listed.
-                    System.IO.FileStream lFile =  System.IO.File.Open(m_sConfigFile, System.IO.FileMode.Open);
+                    System.IO.FileStream lFile =  System.IO.File.Open(m_sConfigFile, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite);
                     lFile.Close();
                 }
                 catch
@@ -321,8 +321,7 @@ namespace FensaRix.Controls
             try
             {
                 // Results are appended, so repeated reads accumulate until Clear Log empties the
-                // list. Any exception is swallowed, and the buttons are still re-enabled by the
-                // timer.
+                // list. A failure is reported, and the buttons are still re-enabled by the timer.
                 lInfo = (object[])DMs.GetDM1();
 
                 lbActive.Items.AddRange(lInfo);
@@ -332,8 +331,9 @@ namespace FensaRix.Controls
                     lbActive.SelectedIndex = 0;
                 }
             }
-            catch
+            catch (Exception e)
             {
+                ShowError("Unable to read active faults. " + e.Message);
             }
 
             // The buttons come back only on the next timActive tick. Its interval is not set in
@@ -353,8 +353,9 @@ namespace FensaRix.Controls
             {
                 DMs.SetDM11();
             }
-            catch
+            catch (Exception e)
             {
+                ShowError("Unable to clear active faults. " + e.Message);
             }
 
             timActive.Enabled = true;
@@ -381,8 +382,9 @@ namespace FensaRix.Controls
                     lbPrev.SelectedIndex = 0;
                 }
             }
-            catch
+            catch (Exception e)
             {
+                ShowError("Unable to read previous faults. " + e.Message);
             }
 
             timPrev.Enabled = true;
@@ -400,8 +402,9 @@ namespace FensaRix.Controls
             {
                 DMs.SetDM3();
             }
-            catch
+            catch (Exception e)
             {
+                ShowError("Unable to clear previous faults. " + e.Message);
             }
 
             timPrev.Enabled = true;
@@ -518,7 +521,6 @@ namespace FensaRix.Controls
                 }
 
                 lbTest.Items.Add(lResults);
-                timTest.Enabled = true;    
             }
 
             catch(Exception e)
@@ -533,6 +535,8 @@ namespace FensaRix.Controls
 
                 MessageBox.Show(e.Message, msgTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
+            // After a failed test too, so the test buttons come back.
+            timTest.Enabled = true;
         }
 
         private void TestSaveClipboard()

@@ -601,9 +601,10 @@ namespace FensaRix.Controls
                         System.Text.StringBuilder sDeviceVendor = new System.Text.StringBuilder(1024);
 
                         GetPrivateProfileString(sSecName, sKeyName, "", sDeviceVendor, 1023, m_sSysRoot + "\\" + fileName);
-                        // The vendor name is added once for every CAN protocol section found in
-                        // this file.
+                        // The vendor name is added once, for the first CAN protocol section of
+                        // this file, so the combo keeps one item per entry of the two lists.
                         cbCanDeviceSelect.Items.Add(sDeviceVendor);
+                        break;
                     }
                 }
 
@@ -642,11 +643,12 @@ namespace FensaRix.Controls
                 sKeyName = "CAN_DeviceType";
                 System.Text.StringBuilder sDeviceType = new System.Text.StringBuilder();
 
-                // A missing CAN_DeviceType defaults to "0", the first adapter. The stored index
-                // must be within the item count, or setting SelectedIndex throws. Setting it
+                // A missing CAN_DeviceType defaults to "0", the first adapter, and so does an
+                // index beyond the adapters now listed (a driver uninstalled since). Setting it
                 // raises cbCanDeviceSelect_SelectedIndexChanged, which fills the device id list.
                 GetPrivateProfileString(sSecName, sKeyName, "0", sDeviceType, keyValue, m_sPath);
                 int iKeyValue2 = Convert.ToInt32(sDeviceType.ToString(), 10);
+                if (iKeyValue2 >= cbCanDeviceSelect.Items.Count) iKeyValue2 = 0;
                 cbCanDeviceSelect.SelectedIndex = iKeyValue2;
                 #endregion Can Device Type
             }
@@ -822,9 +824,9 @@ namespace FensaRix.Controls
                 try
                 {
                     // Unboxing a missing DeviceId throws NullReferenceException, and a value not
-                    // stored as an integer throws InvalidCastException. The empty catch then keeps
-                    // what the vendor change wrote. From here bVendorSupported means the device id
-                    // was found.
+                    // stored as an integer throws InvalidCastException. The catch then saves the
+                    // device id shown, as for an id that matches none. From here bVendorSupported
+                    // means the device id was found.
                     iSelId = (int)Read("DeviceId", "int");
                     bVendorSupported = false;
                     for (int i = 0; i < cbDeviceIdSelect.Items.Count; i++)
@@ -863,6 +865,7 @@ namespace FensaRix.Controls
                 }
                 catch
                 {
+                    WriteDisplayedDeviceId();
                 }
             }
             else
@@ -906,6 +909,10 @@ namespace FensaRix.Controls
                 {
                     return null;
                 }
+                finally
+                {
+                    rk.Close();
+                }
             }
         }
 
@@ -919,6 +926,8 @@ namespace FensaRix.Controls
                 RegistryKey rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Solmeza MIRABEX\");
                 RegistryKey sk1 = rk.CreateSubKey("Solmeza MIRABEX PC Diagnostics");
                 sk1.SetValue(sKeyName.ToUpper(), Value);
+                sk1.Close();
+                rk.Close();
                 return true;
             }
             catch

@@ -399,9 +399,9 @@ namespace FensaRix.Controls
         /// <param name="index">select current safetrak module in list.</param>
         public void SelectValue(int index)
         {
-            // Setting SelectedIndex raises cbSafeTrakType_SelectedIndexChanged, so ModuleTypeEvent
-            // fires before m_iCurrentSafeTrakSelection is updated; the combo handler never updates
-            // that field, so only this method sets it.
+            // Setting SelectedIndex raises cbSafeTrakType_SelectedIndexChanged, which sets
+            // m_iCurrentSafeTrakSelection and fires ModuleTypeEvent; the field is also set here for
+            // an index that does not change.
             cbSafeTrakType.SelectedIndex = index;
             m_iCurrentSafeTrakSelection = index;
         }
@@ -842,9 +842,13 @@ namespace FensaRix.Controls
             
             // Cancel flag is cleared before the transfer and passed by ref, so bnCancel_Click can
             // set it while this blocking call is running.
-            CurrentImageBytes = SAfeImages.Type2Or3_CAN(type, quality, (int)ctlTransferThrottle.Value, ref m_bCancelRequest);
+            byte[] lImageBytes = SAfeImages.Type2Or3_CAN(type, quality, (int)ctlTransferThrottle.Value, ref m_bCancelRequest);
 
-			if (CurrentImageBytes != null)
+            // The image and its bytes change together, and only for a whole, uncancelled
+            // transfer that decodes; otherwise the shown snapshot and what is saved stay as they
+            // were. The result tells the completion handler which it was.
+            e.Result = false;
+			if (lImageBytes != null && !m_bCancelRequest)
 			{
 				// -------------------------------
 				// Create image from byte array
@@ -852,21 +856,30 @@ namespace FensaRix.Controls
 				if (quality == 100
                     && (m_iCurrentSafeTrakSelection == 0 || m_iCurrentSafeTrakSelection == 1))
 				{
-                    CurrentImage = CopyDataToBitmap(CurrentImageBytes);
+                    CurrentImage = CopyDataToBitmap(lImageBytes);
 				}
                 else
                 {
-					CurrentImage = Image.FromStream(new MemoryStream(CurrentImageBytes));
+					CurrentImage = Image.FromStream(new MemoryStream(lImageBytes));
+					CurrentImageBytes = lImageBytes;
 				}
+				e.Result = true;
 			}
 		}
 
 		private void wrkImage_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
 		{
-            // A cancelled transfer leaves the previously displayed snapshot in place.
-            if (!m_bCancelRequest)
+            // A cancelled transfer leaves the previously displayed snapshot in place; a failed
+            // one, or one that does not decode, is reported. The snapshot replaced is disposed.
+            if (e.Error == null && (bool)e.Result)
             {
+                if (pbSnapshot.Image != null && pbSnapshot.Image != CurrentImage)
+                    pbSnapshot.Image.Dispose();
                 pbSnapshot.Image = CurrentImage;
+            }
+            else if (!m_bCancelRequest)
+            {
+                ShowError("Unable to get the snapshot from SafeTrak.");
             }
             
             tmrImage.Enabled = false;
@@ -875,7 +888,8 @@ namespace FensaRix.Controls
 			bnCancel.Enabled = false;
 			bnSaveClipboard.Enabled = true;
 			bnSaveFile.Enabled = true;
-			chkOverlay.Enabled = true;
+			// Full quality has no overlay, as cboQuality_SelectedIndexChanged rules.
+			chkOverlay.Enabled = cboQuality.SelectedIndex != 4;
 			ctlTransferThrottle.Enabled = true;
 			prgImage.Value = 0;
             SetSnapshotStatus(false);
@@ -900,6 +914,7 @@ namespace FensaRix.Controls
 			if (cb.SelectedIndex != -1)
 			{
 				st = cb.SelectedIndex;
+				m_iCurrentSafeTrakSelection = st;
 				// ------------------------------------
 				// Callback to application
 				// to allow safetrak compatibility 

@@ -91,8 +91,8 @@ namespace FensaRix.Controls
         /// </summary>
         private bool m_bInThread;  
         /// <summary>
-        /// Set from the UI thread and polled by the download threads. ExecuteRead resets it at the
-        /// start of every file.
+        /// Set from the UI thread and polled by the download threads. Each download thread resets
+        /// it when it starts, and VdrStatusRead before its one file.
         /// </summary>
         public bool m_bCancelDownload;
         
@@ -679,19 +679,21 @@ namespace FensaRix.Controls
 
                 m_bReadSuccessFlag = true;
 
-                UpdateDownloadFileinfo();
+                // FileRead runs on the download threads; the labels and the preview box belong to
+                // the UI thread.
+                this.Invoke((MethodInvoker)UpdateDownloadFileinfo);
 
                 ExecuteRead();
 
                 if (m_bReadSuccessFlag)
                 {
-                    UpdateDownloadCompleteInfo();
+                    this.Invoke((MethodInvoker)UpdateDownloadCompleteInfo);
                     WriteLog(" Download successful. ");
                     return true;
                 }
                 else
                 {
-                    UpdateDownloadInCompleteInfo();
+                    this.Invoke((MethodInvoker)UpdateDownloadInCompleteInfo);
                     WriteLog("Error: Downloading file.");
                     // Chunks are appended as they arrive, so a failed or cancelled file is removed
                     // rather than left looking complete.
@@ -703,7 +705,7 @@ namespace FensaRix.Controls
             catch(System.Exception e)
             {
                 string sMessage = e.Message;
-                UpdateDownloadInCompleteInfo();
+                this.Invoke((MethodInvoker)UpdateDownloadInCompleteInfo);
                 string sOnLaneUTA = "FensaRix";
                 if (Data.CheckLimitedVersion())
                 {
@@ -725,6 +727,7 @@ namespace FensaRix.Controls
                     System.IO.File.Delete(m_sFilePath);
 
                 m_bReadSuccessFlag = true;
+                m_bCancelDownload = false;
 
                 UpdateDownloadFileinfo();
                 ExecuteRead();
@@ -789,7 +792,8 @@ namespace FensaRix.Controls
 
         public void ExecuteRead()
         {
-            m_bCancelDownload = false;
+            // The callers clear the cancel flag: the download threads once, when they start, so a
+            // cancel pressed between files (at an overwrite prompt) is not lost.
             ExecuteRead_CANCASE();
         }
 
@@ -2046,7 +2050,7 @@ namespace FensaRix.Controls
                 }
                
             }
-            DisplayDownloadStatusUpdate(iProcessCount, m_lsFilenameList.Count);
+            this.Invoke((MethodInvoker)(() => DisplayDownloadStatusUpdate(iProcessCount, m_lsFilenameList.Count)));
             m_bInThread = false;
         }
 
@@ -2077,6 +2081,8 @@ namespace FensaRix.Controls
             ctlTransferThrottle.Enabled = false;
 
             bnCancelDownload.Enabled = true;
+            // One download at a time: the odometer read shares the lists, fields and channel.
+            bnReadOdometerInfo.Enabled = false;
             SetHwConnected(true);
 
             // 100 ms overrides the designer's 1000 ms so the size label follows the file as chunks
@@ -2098,6 +2104,7 @@ namespace FensaRix.Controls
             ctlTransferThrottle.Enabled = true;
 
             bnCancelDownload.Enabled = false;
+            bnReadOdometerInfo.Enabled = true;
             SetHwConnected(false);
             timFilesize.Enabled = false;
         }
@@ -2461,7 +2468,9 @@ namespace FensaRix.Controls
                     using (StreamReader tmpSr = new StreamReader(m_sFilePath))
                     {
                         string sOInfo = tmpSr.ReadLine();
-                        dOdometerInfo = double.Parse(sOInfo.Trim());
+                        // An empty file, or one without a number, is left out as a failed one.
+                        if (sOInfo == null || !double.TryParse(sOInfo.Trim(), out dOdometerInfo))
+                            continue;
                         tmpSr.Close();
                     }
 
@@ -2495,7 +2504,8 @@ namespace FensaRix.Controls
                     }
                 }
             }
-             DisplayOdometerInfo();
+             // The list view belongs to the UI thread.
+             this.Invoke((MethodInvoker)DisplayOdometerInfo);
              m_bInThread = false;           
         }
 

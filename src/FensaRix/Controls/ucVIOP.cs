@@ -467,6 +467,9 @@ namespace FensaRix.Controls
                 }
 
                 tBuffToWrite = this.Options_Encoder_Ring(tOptions);
+                // The encoder has told of its failure; the file is left as it was.
+                if (tBuffToWrite == null)
+                    return;
                 FileStream fsFile = new FileStream(pFileName, FileMode.Create);
                 fsFile.Write(tBuffToWrite, 0, tBuffToWrite.Length);
 
@@ -1042,7 +1045,7 @@ namespace FensaRix.Controls
 
                 try
                 {
-                    fs = System.IO.File.Open(m_sConfigFile, FileMode.Open);
+                    fs = System.IO.File.Open(m_sConfigFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     fs.Close();
                 }
                 catch
@@ -1139,8 +1142,9 @@ namespace FensaRix.Controls
                         case 1:
                             int iValue;
                             // StartByte is 1-based, so byte N of the buffer is Options[N - 1]. The
-                            // following byte is also passed in and is used only for 16-bit fields.
-                            iValue = this.GetValueByPosition((int)nSize, Options[nByteNum - 1], Options[nByteNum]);
+                            // following byte, 0 past the end of the buffer, is also passed in and
+                            // is used only for 16-bit fields.
+                            iValue = this.GetValueByPosition((int)nSize, Options[nByteNum - 1], (nByteNum < Options.Length) ? Options[nByteNum] : 0);
                             
                             // Index stored for the encoder: with the customer block present, VIOP
                             // fields move up by 16. For example, StartByte 3 is stored as index 2
@@ -1370,7 +1374,7 @@ namespace FensaRix.Controls
 
                 try
                 {
-                    fs = System.IO.File.Open(m_sConfigFile, FileMode.Open);
+                    fs = System.IO.File.Open(m_sConfigFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     fs.Close();
                 }
                 catch
@@ -1465,7 +1469,7 @@ namespace FensaRix.Controls
                         
                         case 1:
                             int iValue;
-                            iValue = this.GetValueByPosition((int)nSize, Options[nByteNum - 1], Options[nByteNum]);
+                            iValue = this.GetValueByPosition((int)nSize, Options[nByteNum - 1], (nByteNum < Options.Length) ? Options[nByteNum] : 0);
                            
                             tOptionsValue[x] = new OptionsValue(sTitle, iValue, iMinVal, iMaxVal, (int)(nByteNum - 1), (int)nStartBit, (int)nSize, iType);
                             break;
@@ -1642,7 +1646,7 @@ namespace FensaRix.Controls
              Array.Clear(m_uiArrViop, 0, m_uiArrViop.Length);
             try
             {
-                FileStream fs = System.IO.File.Open(m_sConfigFile, FileMode.Open);
+                FileStream fs = System.IO.File.Open(m_sConfigFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 fs.Close();
             }
             catch
@@ -1700,7 +1704,7 @@ namespace FensaRix.Controls
             Array.Clear(m_uiArrCust, 0, m_uiArrCust.Length);
             try
             {
-                FileStream fs = System.IO.File.Open(m_sConfigFile, FileMode.Open);
+                FileStream fs = System.IO.File.Open(m_sConfigFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 fs.Close();
             }
             catch

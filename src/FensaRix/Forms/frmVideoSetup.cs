@@ -109,6 +109,8 @@ namespace FensaRix.Forms
                 prvTempParams.GenPrefix();
 
             txtPrefix.Text = prvTempParams.Prefix;
+            // Shown as saved, so Ok without an edit keeps it.
+            txtLength.Text = prvTempParams.CaptureLength.ToString();
            
         }
 
