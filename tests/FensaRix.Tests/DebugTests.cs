@@ -86,7 +86,22 @@ namespace FensaRix.Tests
                 Assert.StartsWith("Problem with CAN input/output", boxes.Texts[0]);
             }
             Assert.Contains("Command Cancelled", Log);
-            System.Threading.Thread.Sleep(1500);
+            // A new run that is still going when the cancelled one wakes: the old worker sends
+            // no more.
+            Type("@sleep 1500");
+            System.Threading.Thread.Sleep(500);
+            Assert.Contains("sedan_height 1450", File.ReadAllText(StatePath("config.txt")));
+        }
+
+        [Fact]
+        public void FailedSendEndsTheRun()
+        {
+            SetConfig("CAN_DeviceId", "x");
+            Type("get config sedan_width\n@sleep 300\nset config sedan_height 1");
+            System.Threading.Thread.Sleep(600);
+            SetConfig("CAN_DeviceId", "1");
+            Type("get config dcblr");
+            System.Threading.Thread.Sleep(500);
             Assert.Contains("sedan_height 1450", File.ReadAllText(StatePath("config.txt")));
         }
 
@@ -110,6 +125,9 @@ namespace FensaRix.Tests
             Assert.Contains("Command: get config dcblr", File.ReadAllText(Path.Combine(Work, "Fensarix_Log", "Debug_Tab_Log.txt")));
             Click(debug, "bnClearLog_Click");
             Assert.Equal("", Log);
+            SetConfig("CAN_DriverDll", "NOSUCH.dll");
+            Type("get config dcblr");
+            Assert.Contains("Unable to connect to J1939 bus", File.ReadAllText(Path.Combine(Work, "Fensarix_Log", "Debug_Tab_Log.txt")));
         }
 
         [Fact]
@@ -123,6 +141,15 @@ namespace FensaRix.Tests
             RP1210Channel channel = null;
             Commands.SendCmdViaCAN(1, Encoding.ASCII.GetBytes("cat big.txt"), ref reply, ref channel);
             Assert.Equal(big, reply);
+
+            File.WriteAllBytes(StatePath("empty.txt"), new byte[0]);
+            System.Threading.Thread worker = new System.Threading.Thread(() => Commands.SendCmdViaCAN(1, Encoding.ASCII.GetBytes("cat empty.txt"), ref reply, ref channel));
+            worker.Start();
+            bool ended = worker.Join(5000);
+            Commands.bDebugExitFlag = false;  // lets a worker that waits on end
+            worker.Join();
+            Assert.True(ended);
+            Assert.Empty(reply);
         }
     }
 }

@@ -30,8 +30,30 @@ namespace FensaRix.Tests
         {
             ComboBox tests = Field<ComboBox>(diagnostics, "cboTest");
             Assert.Equal(new[] { "*Select DM7 Test ID*", "1 - Camera Self Test", "2 - Video Recorder Memory Test", "3 - Warning Speaker Test" }, tests.Items.Cast<string>());
-            diagnostics.SelectValue(2);
+            // The configuration file is only read, so one open elsewhere is no obstacle.
+            using (new FileStream(Path.Combine(Work, "ST4_Diagnostic_Config.ini"), FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+            using (new Boxes())
+                diagnostics.SelectValue(2);
             Assert.Equal(new[] { "*Select DM7 Test ID*", "1 - Camera Self Test", "5 - VIOP Input Test", "6 - Radar Link Test" }, tests.Items.Cast<string>());
+        }
+
+        [Fact]
+        public void DeviceFailuresAreReportedAndTheButtonsComeBack()
+        {
+            SetConfig("CAN_DriverDll", "NOSUCH.dll");
+            Click(diagnostics, "bnDM1ReadFaults_Click");
+            Click(diagnostics, "bnDM11ClearFaults_Click");
+            Click(diagnostics, "bnDM2ReadFaults_Click");
+            Click(diagnostics, "bnDM3ClearFaults_Click");
+            Assert.Equal(new[] { "Unable to read active faults.", "Unable to clear active faults.", "Unable to read previous faults.", "Unable to clear previous faults." },
+                errors.Select(e => e.Substring(0, e.IndexOf('.') + 1)));
+            Field<ComboBox>(diagnostics, "cboTest").SelectedIndex = 1;
+            using (Boxes boxes = new Boxes())
+            {
+                Click(diagnostics, "bnTestExec_Click");
+                Assert.Single(boxes.Texts);
+            }
+            Assert.True(Pump(() => Field<Button>(diagnostics, "bnTestClear").Enabled && Field<Button>(diagnostics, "bnTestExec").Enabled, 5000));
         }
 
         [Fact]

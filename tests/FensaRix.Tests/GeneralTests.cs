@@ -49,6 +49,45 @@ namespace FensaRix.Tests
             Assert.False(general.m_bHwConnected);
         }
 
+        string Load()
+        {
+            ucGeneral loaded = new ucGeneral();
+            Call(loaded, "ucGeneral_Load", loaded, System.EventArgs.Empty);
+            Assert.Equal(2, Field<ComboBox>(loaded, "cbCanDeviceSelect").Items.Count);
+            return File.ReadAllText(Path.Combine(Work, "config.ini"));
+        }
+
+        [Fact]
+        public void AdapterListHasOneItemPerDriverAndTheSavedChoiceIsKeptValid()
+        {
+            // Two drivers, the first with two CAN sections.
+            string windows = StatePath("windows");
+            Directory.CreateDirectory(windows);
+            File.WriteAllText(Path.Combine(windows, "RP121032.INI"), "[RP1210Support]\r\nAPIImplementations=TWOCAN,SAFESIM\r\n");
+            File.WriteAllText(Path.Combine(windows, "TWOCAN.ini"), "[VendorInformation]\r\nName=Two CAN\r\nProtocols=0,1\r\n"
+                + "[ProtocolInformation0]\r\nProtocolString=CAN\r\nDevices=1\r\n[ProtocolInformation1]\r\nProtocolString=CAN\r\nDevices=1\r\n");
+            File.Copy(Path.Combine(Root, "stubs", "windows", "SAFESIM.ini"), Path.Combine(windows, "SAFESIM.ini"));
+            string systemRoot = System.Environment.GetEnvironmentVariable("SystemRoot");
+            System.Environment.SetEnvironmentVariable("SystemRoot", windows);
+            try
+            {
+                File.AppendAllText(Path.Combine(Work, "config.ini"), "CAN_DeviceType=1\r\n");
+                Assert.Contains("CAN_VendorName=SafeSim", Load());
+                // An index beyond the adapters now listed picks the first.
+                SetConfig("CAN_DeviceType", "5");
+                Assert.Contains("CAN_DeviceType=0", Load());
+                // A registry vendor without a device id: the id shown is saved.
+                SetConfig("CAN_DeviceId", "7");
+                Assert.True(general.Write("Vendor", "SAFESIM"));
+                Assert.Contains("CAN_DeviceId=1", Load());
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("SystemRoot", systemRoot);
+                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\Solmeza MIRABEX", false);
+            }
+        }
+
         [Fact]
         public void MissingDriverPutsAnErrorLineForEachButton()
         {

@@ -46,15 +46,21 @@ namespace FensaRix.Tests
             Snapshot(1, false);
             Assert.Equal(File.ReadAllBytes(StatePath("snapshot2.jpg")), Field<byte[]>(images, "CurrentImageBytes"));
             Assert.Equal(new Size(752, 480), Picture.Image.Size);
+            Image first = Picture.Image;
             Snapshot(3, true);
             Assert.Equal(File.ReadAllBytes(StatePath("snapshot3.jpg")), Field<byte[]>(images, "CurrentImageBytes"));
+            // The snapshot replaced is let go.
+            Assert.Throws<ArgumentException>(() => first.Width);
         }
 
         [Fact]
         public void FullQualityOnSafeTrak3IsRawGreyscale()
         {
-            Module("3", 0);
+            // The module type is changed in the page's own combo.
+            Module("3", 2);
+            Field<ComboBox>(images, "cbSafeTrakType").SelectedIndex = 0;
             Snapshot(4, false);
+            Assert.False(Field<CheckBox>(images, "chkOverlay").Enabled);
             byte[] raw = File.ReadAllBytes(StatePath("snapshot2.raw"));
             Bitmap picture = (Bitmap)Picture.Image;
             Assert.Equal(raw[100 * 752 + 300], picture.GetPixel(300, 100).R);
@@ -79,6 +85,20 @@ namespace FensaRix.Tests
             Click(images, "bnCancel_Click");
             Assert.True(Pump(() => Field<Button>(images, "bnGetSnapshot").Enabled, 10000));
             Assert.Same(before, Picture.Image);
+            Assert.Equal(File.ReadAllBytes(StatePath("snapshot2.jpg")), Field<byte[]>(images, "CurrentImageBytes"));
+            Assert.Empty(errors);
+        }
+
+        [Fact]
+        public void FailedTransferIsReportedAndKeepsThePicture()
+        {
+            Module("4", 2);
+            Snapshot(1, false);
+            Image before = Picture.Image;
+            SetConfig("CAN_DriverDll", "NOSUCH.dll");
+            Snapshot(1, false);
+            Assert.Equal(new[] { "Unable to get the snapshot from SafeTrak." }, errors);
+            Assert.Same(before, Picture.Image);
         }
 
         [Fact]
@@ -92,6 +112,27 @@ namespace FensaRix.Tests
             Assert.Equal(File.ReadAllBytes(StatePath("snapshot2.jpg")), File.ReadAllBytes(file));
             Click(images, "bnClear_Click");
             Assert.Null(Picture.Image);
+        }
+
+        [Fact]
+        public void VideoSetupKeepsTheSavedLength()
+        {
+            string saved = Path.Combine(Application.StartupPath, "videocollectioncfg.xml");
+            FensaRix.Classes.VideoCollectionParams settings = new FensaRix.Classes.VideoCollectionParams();
+            settings.Path = Work;
+            settings.CaptureLength = 25;
+            using (FensaRix.Forms.frmVideoSetup setup = new FensaRix.Forms.frmVideoSetup())
+            {
+                setup.Params = settings;
+                Call(setup, "frmVideoSetup_Load", setup, EventArgs.Empty);
+                Click(setup, "bnOk_Click");
+            }
+            Assert.Equal(25, settings.CaptureLength);
+            // A path given with spaces around it loads too.
+            FensaRix.Classes.VideoCollectionParams loaded = new FensaRix.Classes.VideoCollectionParams();
+            Assert.True(loaded.Load(" " + saved + " "));
+            Assert.Equal(25, loaded.CaptureLength);
+            File.Delete(saved);
         }
 
         [Fact]

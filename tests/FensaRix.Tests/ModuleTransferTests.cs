@@ -45,6 +45,13 @@ namespace FensaRix.Tests
         }
 
         [Fact]
+        public void ChecksumIsCrc16Ccitt()
+        {
+            // The standard check value of CRC-16/CCITT from zero over "123456789".
+            Assert.Equal(0x31C3, new Crc16Ccitt(InitialCrcValue.Zeros).ComputeChecksum(System.Text.Encoding.ASCII.GetBytes("123456789")));
+        }
+
+        [Fact]
         public void RejectedStartFrameLeavesTheResponseAlone()
         {
             byte[] response = null;
@@ -95,6 +102,34 @@ namespace FensaRix.Tests
             {
                 listener.Disconnect();
                 other.Disconnect();
+            }
+        }
+
+        [Fact]
+        public void ChannelSettingsTakeEffectOrFail()
+        {
+            RP1210Channel channel = Open("J1939");
+            try
+            {
+                // Nothing passes, so a blocking read waits the whole timeout.
+                channel.Command(RP1210CommandCodes.RP1210_CMD_SET_ALL_FILTER_STATES_TO_DISCARD, null);
+                channel.SetBlockingTimeout(1000);
+                byte[] frame = new byte[64];
+                DateTime start = DateTime.Now;
+                channel.Read(ref frame, true);
+                Assert.True(DateTime.Now - start >= TimeSpan.FromMilliseconds(950));
+
+                // The adapter holds 16 filters; it refuses the mask of the 17th.
+                List<RP1210Filter> filters = new List<RP1210Filter>();
+                for (int i = 0; i < 16; i++)
+                    filters.Add(channel.CreateFilter(RP1210_FilterType.FILTER_INCLUSIVE, RP1210_CANFilterAddress.EXTENDED_CAN, new byte[4], new byte[4]));
+                Assert.All(filters, Assert.NotNull);
+                Assert.Null(channel.CreateFilter(RP1210_FilterType.FILTER_INCLUSIVE, RP1210_CANFilterAddress.EXTENDED_CAN, new byte[4], new byte[4]));
+                GC.KeepAlive(filters);
+            }
+            finally
+            {
+                channel.Disconnect();
             }
         }
 

@@ -54,6 +54,7 @@ namespace FensaRix.Tests
                 List.Items[row].Checked = true;
             vdr.GetType().GetField("m_sDirctoryPath", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(vdr, Out);
             vdr.GetType().GetField("m_sFileExtension", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(vdr, extension);
+            Call(vdr, "DisableControlsInVdrTab");  // as the button does before its folder prompt
             Call(vdr, "UpdateListFromSelectedItems", prefix, extension);
             Call(vdr, "StartDownload");
         }
@@ -78,6 +79,7 @@ namespace FensaRix.Tests
         [Fact]
         public void OdometerValuesAreConverted()
         {
+            File.WriteAllText(StatePath("nand/odo0002.txt"), "");  // an empty file is left out
             ReadLog();
             using (Boxes boxes = new Boxes(DialogResult.Yes))
             {
@@ -87,6 +89,7 @@ namespace FensaRix.Tests
             }
             // odo0003.txt holds 124625 metres.
             Assert.Contains("124.6", List.Items[0].SubItems[2].Text);
+            Assert.Equal(new[] { "VDR0003", "VDR0001" }, List.Items.Cast<ListViewItem>().Select(i => i.Text));
         }
 
         [Fact]
@@ -97,6 +100,8 @@ namespace FensaRix.Tests
             using (Boxes boxes = new Boxes())
             {
                 Download("vdr", ".mov", 1, 2);
+                // No odometer read beside a download: both use the same lists and channel.
+                Assert.False(Field<Button>(vdr, "bnReadOdometerInfo").Enabled);
                 Assert.True(Pump(() => Idle() && boxes.Count > 0, 15000));
                 Assert.Contains("2 Files downloaded successfully", boxes.Texts[0]);
             }
@@ -152,6 +157,19 @@ namespace FensaRix.Tests
                 Assert.True(Pump(() => Idle() && boxes.Count > 0, 10000));
             }
             Assert.False(File.Exists(Path.Combine(Out, "vdr0003.mov")));
+        }
+
+        [Fact]
+        public void CancelAtTheOverwritePromptStopsTheRest()
+        {
+            ReadLog();
+            File.WriteAllText(Path.Combine(Out, "vdr0003.mov"), "old");
+            Download("vdr", ".mov", 0, 1);
+            Assert.True(Pump(() => Application.OpenForms.Cast<Form>().Any(f => f.Visible && f.Text == "FensaRix"), 5000));
+            Click(vdr, "bnCancelDownload_Click");
+            using (Boxes boxes = new Boxes(DialogResult.Yes, DialogResult.OK))
+                Assert.True(Pump(() => Idle() && boxes.Count > 1, 15000));
+            Assert.False(File.Exists(Path.Combine(Out, "vdr0002.mov")));
         }
 
         [Fact]

@@ -137,6 +137,41 @@ namespace FensaRix.Tests
         }
 
         [Fact]
+        public void FailedEncodingLeavesTheFileAlone()
+        {
+            // ST3 rows and bytes, then the ST3+ type, whose 45 bytes they can't fill.
+            Get(0);
+            viop.SelectValue(1);
+            file = Path.Combine(Work, "kept.st3");
+            File.WriteAllText(file, "kept");
+            using (Boxes boxes = new Boxes())
+            {
+                Click(viop, "bnWriteValuesFile_Click_1");
+                Assert.StartsWith("Unable To Encode!!", boxes.Texts.Single());
+            }
+            Assert.Equal("kept", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void NumberOnTheLastByteIsRead()
+        {
+            string ini = Path.Combine(Work, "ST3_VIOP_Config.ini");
+            File.Copy(ini, ini + ".away");
+            try
+            {
+                File.WriteAllText(ini, File.ReadAllText(ini + ".away").Replace("MaxItemCount=5", "MaxItemCount=6")
+                    + "\r\n[ST3_Item6]\r\nTitle=Last Byte\r\nType=1\r\nMin=0\r\nMax=255\r\nStartByte=29\r\nStartBit=0\r\nSize=8\r\n");
+                Get(0);
+                Assert.Equal("Last Byte=" + File.ReadAllBytes(StatePath("viop.bin"))[28], Shown().Last());
+            }
+            finally
+            {
+                File.Delete(ini);
+                File.Move(ini + ".away", ini);
+            }
+        }
+
+        [Fact]
         public void EachItemTypeEncodesIntoItsBits()
         {
             object[] two = { "Off", "On" }, four = { "A", "B", "C", "D" };
