@@ -29,8 +29,8 @@ namespace FensaRix.Classes
             // reads find values already present.
             if(!File.Exists(path))
             {
-                File32 va = new File32 ( path );
-                va.Close();
+                File32 file = new File32 ( path );
+                file.Close();
                 VehicleWidth = "sedan_width";
                 VehicleHeight = "sedan_height";
                 CameraOffset = "default_camera_offset";
