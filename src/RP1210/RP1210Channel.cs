@@ -224,7 +224,7 @@ namespace RP1210
             m_sExistingModuleName = GetModuleDll();
             // Returned as the error code when the library or its ClientConnect export can't be
             // found.
-            short result = 148;
+            short result = (short)RP1210ErrorCode.ERR_CLIENT_DISCONNECTED;
 
             if (prvIsConnected)//already connected so don't worry about it
                 return RP1210ErrorCode.ERR_SUCCESS;
@@ -280,8 +280,8 @@ namespace RP1210
                 if (method != IntPtr.Zero)
                 {
                     //connect to the dll
-                    RP1210_ClientDisconnect discoonectToDLL = (RP1210_ClientDisconnect)Marshal.GetDelegateForFunctionPointer(method, typeof(RP1210_ClientDisconnect));
-                    discoonectToDLL((short)prvID);
+                    RP1210_ClientDisconnect disconnectFromDLL = (RP1210_ClientDisconnect)Marshal.GetDelegateForFunctionPointer(method, typeof(RP1210_ClientDisconnect));
+                    disconnectFromDLL((short)prvID);
                     //free library when done
                     NativeMethods.FreeLibrary(ptrDLL);
                 }
@@ -327,9 +327,9 @@ namespace RP1210
                     // The buffer length is passed as a short, so the buffer must not exceed 32767
                     // bytes. The last argument is the block-on-read flag.
                     if (pBlockRead)
-                        status = (RP1210ErrorCode)readFromDLL((short)prvID, pMessage, (short)pMessage.Length, (short)1);
+                        status = (RP1210ErrorCode)readFromDLL((short)prvID, pMessage, (short)pMessage.Length, 1);
                     else
-                        status = (RP1210ErrorCode)readFromDLL((short)prvID, pMessage, (short)pMessage.Length, (short)0);
+                        status = (RP1210ErrorCode)readFromDLL((short)prvID, pMessage, (short)pMessage.Length, 0);
                     //free library when done
                     NativeMethods.FreeLibrary(ptrDLL);
                 }
@@ -382,9 +382,9 @@ namespace RP1210
                     // The fourth argument, notify status on transmit, is always 0 here. The fifth
                     // is the blocking flag. The length is cast to short, as in Read.
                     if (pBlockWrite)
-                        status = (RP1210ErrorCode)writeToDLL((short)prvID, pMessage, (short)pMessage.Length, (short)0,(short)1);
+                        status = (RP1210ErrorCode)writeToDLL((short)prvID, pMessage, (short)pMessage.Length, 0, 1);
                     else
-                        status = (RP1210ErrorCode)writeToDLL((short)prvID, pMessage, (short)pMessage.Length, (short)0, (short)0);
+                        status = (RP1210ErrorCode)writeToDLL((short)prvID, pMessage, (short)pMessage.Length, 0, 0);
                     //free library when done
                     NativeMethods.FreeLibrary(ptrDLL);
                 }
@@ -439,7 +439,7 @@ namespace RP1210
                     RP1210_SendCommand commandAtDLL = (RP1210_SendCommand)Marshal.GetDelegateForFunctionPointer(method, typeof(RP1210_SendCommand));
                     // A null data array is passed with a size of 0.
                     if (pCommandData == null)
-                        status = (RP1210ErrorCode)commandAtDLL((short)pCommand, (short)prvID, pCommandData, (short)0);
+                        status = (RP1210ErrorCode)commandAtDLL((short)pCommand, (short)prvID, pCommandData, 0);
                     else
                         status = (RP1210ErrorCode)commandAtDLL((short)pCommand, (short)prvID, pCommandData, (short)pCommandData.Length);
                     //free library when done
@@ -600,9 +600,9 @@ namespace RP1210
         /// </summary>
         public RP1210ErrorCode SetBlockingTimeout(int timeout)
         {
-            int arg = timeout;
+            int arg;
             int X = 0, ind = 0;
-            byte[] byTimout = new byte[2] {0x00, 0x00};
+            byte[] byTimeout = new byte[2] {0x00, 0x00};
             RP1210ErrorCode res = RP1210ErrorCode.ERR_SUCCESS;
 
             /* this needs to be validated since I don't trust the DLL */
@@ -627,17 +627,17 @@ namespace RP1210
                 X = arg / (ind);
                 if(X < 256)
                 {
-                    if(X > 0 && X * ind > byTimout[0] * byTimout[1])
+                    if(X > 0 && X * ind > byTimeout[0] * byTimeout[1])
                     {
-                        byTimout[0] = (byte)X;
-                        byTimout[1] = (byte)ind;
+                        byTimeout[0] = (byte)X;
+                        byTimeout[1] = (byte)ind;
                         if (X * ind == arg) break;
                     }
                 }
             }
             // The driver's result is returned as is. The rounded value actually sent is not
             // reported back to the caller.
-            res = Command(RP1210CommandCodes.RP1210_CMD_SET_BLOCKING_TIMEOUT, byTimout);
+            res = Command(RP1210CommandCodes.RP1210_CMD_SET_BLOCKING_TIMEOUT, byTimeout);
 
             return res;
         }
