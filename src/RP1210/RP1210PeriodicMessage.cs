@@ -66,7 +66,6 @@ namespace RP1210
 		{
 			RP1210ErrorCode vRetVal = RP1210ErrorCode.ERR_SUCCESS;
 			byte[] vData = null;
-			int i = 0;
 
 			if (prvIsActive)
 			{
@@ -117,16 +116,10 @@ namespace RP1210
 			// Interval 1000 (0x03E8) and length 8 give E8 03 08 00; bits above 16 are dropped.
 			vData = new byte[prvMessage.Length + 5];
 			vData[0] = ADD_LIST;
-			i = prvInterval & 0xFF;
-			vData[1] = (byte)i;
-			i = (prvInterval & 0xFF00) >> 8;
-			vData[2] = (byte)i;
-			i = prvMessage.Length;
-			i = i & 0xFF;
-			vData[3] = (byte)i;
-			i = prvMessage.Length;
-			i = (i & 0xFF00) >> 8;
-			vData[4] = (byte)i;
+			vData[1] = (byte)(prvInterval & 0xFF);
+			vData[2] = (byte)((prvInterval & 0xFF00) >> 8);
+			vData[3] = (byte)(prvMessage.Length & 0xFF);
+			vData[4] = (byte)((prvMessage.Length & 0xFF00) >> 8);
 			Array.Copy(prvMessage, 0, vData, 5, prvMessage.Length);
 
 			vRetVal = prvChannel.Command(prvCommand, vData);
