@@ -56,7 +56,7 @@ internal class File32
     {
         // Read access to an existing file only, so a read-only file can be read and a missing
         // path is not created; a file that can't be opened throws.
-        IntPtr tempHandle = CreateFile(FileName, File32.GENERIC_READ, File32.FILE_SHARE_READ | File32.FILE_SHARE_WRITE | File32.FILE_SHARE_DELETE, 0, File32.OPEN_EXISTING, File32.GENERIC_ALL, 0);
+        IntPtr tempHandle = CreateFile(FileName, File32.GENERIC_READ, File32.FILE_SHARE_READ | File32.FILE_SHARE_WRITE | File32.FILE_SHARE_DELETE, 0, File32.OPEN_EXISTING, File32.FILE_FLAG_RANDOM_ACCESS, 0);
         if (tempHandle == File32.INVALID_HANDLE_VALUE)
             throw new System.IO.IOException("Unable to open " + FileName);
 
@@ -74,7 +74,7 @@ internal class File32
         File32.CloseHandle(tempHandle);
 
         // resize the buffer to the last block.
-        Array.Resize(ref buffer, (Int32)tempRead);
+        Array.Resize(ref buffer, tempRead);
 
         // add the last block.
         tempList.AddRange(buffer);
@@ -88,7 +88,7 @@ internal class File32
     public static Byte[] ReadAllBytes(string FileName)
     {
         // As in ReadAllLines: an existing file, opened for reading.
-        IntPtr tempHandle = CreateFile(FileName, File32.GENERIC_READ, File32.FILE_SHARE_READ | File32.FILE_SHARE_WRITE | File32.FILE_SHARE_DELETE, 0, File32.OPEN_EXISTING, File32.GENERIC_ALL, 0);
+        IntPtr tempHandle = CreateFile(FileName, File32.GENERIC_READ, File32.FILE_SHARE_READ | File32.FILE_SHARE_WRITE | File32.FILE_SHARE_DELETE, 0, File32.OPEN_EXISTING, File32.FILE_FLAG_RANDOM_ACCESS, 0);
         if (tempHandle == File32.INVALID_HANDLE_VALUE)
             throw new System.IO.IOException("Unable to open " + FileName);
 
@@ -104,7 +104,7 @@ internal class File32
         File32.CloseHandle(tempHandle);
 
         // resize the buffer to the last block.
-        Array.Resize(ref buffer, (Int32)tempRead);
+        Array.Resize(ref buffer, tempRead);
 
         // add the last block.
         tempList.AddRange(buffer);
@@ -115,7 +115,7 @@ internal class File32
     public static bool WriteAllBytes(string FileName, Byte[] TheDataBytes)
     {
         // CREATE_ALWAYS empties an existing file, so nothing of a longer old file stays behind.
-        IntPtr tempHandle = CreateFile(FileName, File32.GENERIC_READ | File32.GENERIC_WRITE, File32.FILE_SHARE_READ | File32.FILE_SHARE_WRITE | File32.FILE_SHARE_DELETE, 0, File32.CREATE_ALWAYS, File32.GENERIC_ALL, 0);
+        IntPtr tempHandle = CreateFile(FileName, File32.GENERIC_READ | File32.GENERIC_WRITE, File32.FILE_SHARE_READ | File32.FILE_SHARE_WRITE | File32.FILE_SHARE_DELETE, 0, File32.CREATE_ALWAYS, File32.FILE_FLAG_RANDOM_ACCESS, 0);
 
         int tempWritten = File32.Write(tempHandle, TheDataBytes, 0, TheDataBytes.Length);
         File32.CloseHandle(tempHandle);
@@ -163,7 +163,7 @@ internal class File32
     /// </summary>
     public File32(string file)
     {
-        handle = File32.CreateFile(file, File32.GENERIC_READ | File32.GENERIC_WRITE, File32.FILE_SHARE_READ | File32.FILE_SHARE_WRITE | File32.FILE_SHARE_DELETE, 0, File32.OPEN_ALWAYS, File32.GENERIC_ALL, 0);
+        handle = File32.CreateFile(file, File32.GENERIC_READ | File32.GENERIC_WRITE, File32.FILE_SHARE_READ | File32.FILE_SHARE_WRITE | File32.FILE_SHARE_DELETE, 0, File32.OPEN_ALWAYS, File32.FILE_FLAG_RANDOM_ACCESS, 0);
     }
 
     #endregion
