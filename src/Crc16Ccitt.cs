@@ -2,10 +2,7 @@ public enum InitialCrcValue { Zeros, NonZero1 = 0xffff, NonZero2 = 0x1D0F }
 
 public class Crc16Ccitt 
 {
-    /// <summary>
-    /// 4129 is the polynomial 0x1021.
-    /// </summary>
-    const ushort poly = 4129;
+    const ushort poly = 0x1021;
     ushort[] table = new ushort[256];
     ushort initialValue;
 
