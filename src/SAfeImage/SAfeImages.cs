@@ -111,7 +111,7 @@ namespace SAfeImage
         private static byte[] Send(RP1210Channel pConn, byte[] pData, ref bool cancel)
         {
             byte[] lFrame = new byte[14];
-            lFrame[1] = Commands.gFlags;
+            lFrame[1] = Commands.gPduFormat;
             lFrame[3] = Commands.gPriority;
             lFrame[4] = Commands.gTester;
             lFrame[5] = Commands.gECU;
@@ -139,7 +139,7 @@ namespace SAfeImage
                     System.Threading.Thread.Sleep(1);
                     continue;
                 }
-                if (lFrame[4] == 0 && lFrame[5] == Commands.gFlags && lFrame[6] == 0
+                if (lFrame[4] == 0 && lFrame[5] == Commands.gPduFormat && lFrame[6] == 0
                     && lFrame[8] == Commands.gECU && lFrame[9] == Commands.gTester && lFrame[10] == 0x31)
                     return lFrame;
             }

@@ -10,7 +10,7 @@ namespace FensaRix.Classes
 	{
    
         public static byte     gPriority = 0x18;
-        public static byte     gFlags = 0xEF;
+        public static byte     gPduFormat = 0xEF;
         public static byte     gECU = 0xE8;
         public static byte     gTester = 0xF9;
 
@@ -106,13 +106,13 @@ namespace FensaRix.Classes
 			lLen = length;
 
 			tmpCommand[0] = 0;
-			tmpCommand[1] = Commands.gFlags;
+			tmpCommand[1] = Commands.gPduFormat;
 			tmpCommand[2] = 0;
 			tmpCommand[3] = 0x0C;  //Command and Data code
 			tmpCommand[4] = Commands.gTester;
 			tmpCommand[5] = Commands.gECU;
 			tmpCommand[6] = 0x31;     //DATA PG
-			tmpCommand[7] = (byte)lCommandBlockCode;
+			tmpCommand[7] = lCommandBlockCode;
 			tmpCommand[8] = (byte)((lLen & 0xFF000000) >> 24);    //Total Length
 			tmpCommand[9] = (byte)((lLen & 0xFF0000) >> 16);
 			tmpCommand[10] = (byte)((lLen & 0xFF00) >> 8);
@@ -162,7 +162,7 @@ namespace FensaRix.Classes
 					return;
 				}
 				tmpCommand[0] = 0;
-				tmpCommand[1] = Commands.gFlags;
+				tmpCommand[1] = Commands.gPduFormat;
 				tmpCommand[2] = 0;
 				tmpCommand[3] = 12; //Command and Data code
 				tmpCommand[4] = Commands.gTester;
@@ -217,7 +217,7 @@ namespace FensaRix.Classes
 			}
 			//terminal code image transfer 
 			tmpCommand[0] = 0;
-			tmpCommand[1] = Commands.gFlags;
+			tmpCommand[1] = Commands.gPduFormat;
 			tmpCommand[2] = 0;
 			tmpCommand[3] = 12; //Command and Data code
 			tmpCommand[4] = Commands.gTester;
@@ -254,7 +254,7 @@ namespace FensaRix.Classes
 			}
 			//Request the response from module..
 			tmpCommand[0] = 0;
-			tmpCommand[1] = Commands.gFlags;
+			tmpCommand[1] = Commands.gPduFormat;
 			tmpCommand[2] = 0;
 			tmpCommand[3] = 12; //Command and Data code
 			tmpCommand[4] = Commands.gTester;
@@ -490,13 +490,13 @@ namespace FensaRix.Classes
 			System.Console.WriteLine("Transferring file.");
 			lLen = length;
 			tmpCommand[0] = 0;
-			tmpCommand[1] = Commands.gFlags;
+			tmpCommand[1] = Commands.gPduFormat;
 			tmpCommand[2] = 0;
             tmpCommand[3] = Commands.gPriority;
 			tmpCommand[4] = Commands.gTester;
 			tmpCommand[5] = Commands.gECU;
 			tmpCommand[6] = 0x31;     //DATA PG
-			tmpCommand[7] = (byte)lCommandBlockCode;
+			tmpCommand[7] = lCommandBlockCode;
 			tmpCommand[8] = (byte)((lLen & 0xFF000000) >> 24);    //Total Length
 			tmpCommand[9] = (byte)((lLen & 0xFF0000) >> 16);
 			tmpCommand[10] = (byte)((lLen & 0xFF00) >> 8);
@@ -538,7 +538,7 @@ namespace FensaRix.Classes
 					return;
 				}
 				tmpCommand[0] = 0;
-				tmpCommand[1] = Commands.gFlags;
+				tmpCommand[1] = Commands.gPduFormat;
 				tmpCommand[2] = 0;
                 tmpCommand[3] = Commands.gPriority;
 				tmpCommand[4] = Commands.gTester;
@@ -594,7 +594,7 @@ namespace FensaRix.Classes
 				lTotSeqNum++;
 			}
 			tmpCommand[0] = 0;
-			tmpCommand[1] = Commands.gFlags;
+			tmpCommand[1] = Commands.gPduFormat;
 			tmpCommand[2] = 0;
             tmpCommand[3] = Commands.gPriority;
 			tmpCommand[4] = Commands.gTester;
@@ -636,7 +636,7 @@ namespace FensaRix.Classes
 			System.Console.WriteLine("\rTransferring data...DONE");
 			System.Console.WriteLine("Requesting response.");
 			tmpCommand[0] = 0;
-			tmpCommand[1] = Commands.gFlags;
+			tmpCommand[1] = Commands.gPduFormat;
 			tmpCommand[2] = 0;
             tmpCommand[3] = Commands.gPriority;
 			tmpCommand[4] = Commands.gTester;
@@ -755,7 +755,7 @@ namespace FensaRix.Classes
 				}
 				if (rxData[4] == 0)
 				{
-					if (rxData[5] != gFlags)
+					if (rxData[5] != gPduFormat)
 					{
 						continue;
 					}
@@ -787,8 +787,6 @@ namespace FensaRix.Classes
         {
             string ldWindowDir = System.Environment.GetEnvironmentVariable("windir");
             string ldLogRootDir = System.IO.Path.GetPathRoot(ldWindowDir);
-
-            ldWindowDir = ldWindowDir + "\\";
 
             //Log destination - Fensarix_Log on the Windows drive root
             string ldLogDir = ldLogRootDir + "Fensarix_Log";

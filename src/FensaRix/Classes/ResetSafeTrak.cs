@@ -10,7 +10,7 @@ namespace FensaRix.Classes
     public static class ResetSafeTrak
     {
         private static byte gPriority = 12;
-        private static byte gFlags = 0xEF;
+        private static byte gPduFormat = 0xEF;
         private static byte gECU = 0xE8;
         private static byte gTester = 0xF9;
 
@@ -22,9 +22,9 @@ namespace FensaRix.Classes
             // Resets the SafeTrak device
             if (Data.EstablishConnection())
             {
-                byte[] lData = { 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF }; ;
+                byte[] lData = { 0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF };
                 // The length argument 6 must match the number of bytes in lData.
-                Data.SendMessage(gFlags, gPriority, gTester, gECU, 0xB, 0xFF, lData, 6);
+                Data.SendMessage(gPduFormat, gPriority, gTester, gECU, 0xB, 0xFF, lData, 6);
                 // Blocks the calling thread for one second before the connection is closed.
                 Thread.Sleep(1000);
                 Data.Disconnect();
