@@ -76,7 +76,7 @@ namespace FensaRix.Classes
             OnStatusChange(this, e);
         }
 
-        protected virtual void MakeVisable(EventArgs e)
+        protected virtual void MakeVisible(EventArgs e)
         {
             // Raised on a thread-pool thread when calpick exits; with no handler attached it does
             // nothing.
@@ -102,7 +102,7 @@ namespace FensaRix.Classes
                     {                        
                         // The server thread itself (the exit command, a closed connection) is not
                         // aborted, so it goes on to its own cleanup after the loop.
-                        if (t != Thread.CurrentThread) t.Abort();
+                        if (serverThread != Thread.CurrentThread) serverThread.Abort();
                         server.Stop();
                     }
                     catch { }
@@ -122,7 +122,7 @@ namespace FensaRix.Classes
         IniFile ini = new IniFile("config.ini");
         bool keepRunning = true;
         private TcpListener server;
-        Thread t;
+        Thread serverThread;
         Socket socket;
         Thread CaptureThread;
         Process Proc;
@@ -156,23 +156,23 @@ namespace FensaRix.Classes
             {
                 // A previous server thread is aborted, and its listener stopped, before a new one
                 // starts.
-                if (t != null && t.IsAlive) t.Abort();
+                if (serverThread != null && serverThread.IsAlive) serverThread.Abort();
             }
             catch { }
             try { server.Stop(); }
             catch { }
             // Accepts only local connections, on port 44793.
             server = new TcpListener(IPAddress.Loopback, 44793);
-            t = new Thread(new ThreadStart(running));
+            serverThread = new Thread(new ThreadStart(running));
             // Background, so it does not keep the process alive on its own.
-            t.IsBackground = true;
-            t.Start();
+            serverThread.IsBackground = true;
+            serverThread.Start();
         }
 
         public void Stop()
         {
             if (CaptureThread != null && CaptureThread.IsAlive) CaptureThread.Abort();
-            if (t != null && t.IsAlive) t.Abort();
+            if (serverThread != null && serverThread.IsAlive) serverThread.Abort();
             try { server.Stop(); }
             catch { }
             try
@@ -245,7 +245,6 @@ namespace FensaRix.Classes
                     return;
                 }
                 socket = server.AcceptSocket();
-                string ip_addr = socket.RemoteEndPoint.ToString();
                 // Non-blocking so the loop below keeps returning to check KeepRunning; while no
                 // data waits, Receive throws WouldBlock and the catch passes over it.
                 socket.Blocking = false;
@@ -293,7 +292,7 @@ namespace FensaRix.Classes
         private void ProcessCommand(byte[] b, Socket s)
         {
             // Convert Big Endian to Int32
-            int command = (((int)b[3]) + ((int)b[2] << 8) + ((int)b[1] << 16) + ((int)b[0] << 24));
+            int command = b[3] + (b[2] << 8) + (b[1] << 16) + (b[0] << 24);
             // Unrecognised commands are ignored.
             switch (command)
             {
@@ -409,7 +408,7 @@ namespace FensaRix.Classes
 
         private void Proc_Exited(object sender, EventArgs e)
         {
-            MakeVisable(new EventArgs());
+            MakeVisible(new EventArgs());
         }
 
         /// <summary>
@@ -446,8 +445,7 @@ namespace FensaRix.Classes
             ReceiveAll(s, bGet, 0);
 
             // Big-endian decode matching Int32ToByteArray: 00 00 04 D3 gives 0x4D3.
-            int size = (((int)bGet[3]) + ((int)bGet[2] << 8) + ((int)bGet[1] << 16) + ((int)bGet[0] << 24));
-            return size;
+            return bGet[3] + (bGet[2] << 8) + (bGet[1] << 16) + (bGet[0] << 24);
         }
 
         /// <summary>
