@@ -59,7 +59,7 @@ namespace FensaRix.Classes
 
         public string GetCalibDotBin()
         {
-            string outFile = Path.GetTempPath() + "calib.bin";
+            string outFile = Path.GetTempPath() + CalibFileName;
             byte[] response = new byte[0];
             Commands.Send(4, CalibFileName, ref response);
 
@@ -98,11 +98,11 @@ namespace FensaRix.Classes
 
             List<byte> data = new List<byte>();
             data.Add(6); //setFile needs to be in front of entire container
-            byte[] lengthAsStrBytes = new byte[] { (byte) (length >> 24),
+            byte[] lengthAsBytes = new byte[] { (byte) (length >> 24),
                                                    (byte) (length >> 16),
                                                    (byte) (length >> 8 ),
                                                    (byte) (length >> 0)  };
-            data.AddRange(lengthAsStrBytes);
+            data.AddRange(lengthAsBytes);
             data.AddRange(CalibFileNameAsBytes);
             data.AddRange(calibFile);
 
@@ -262,24 +262,24 @@ namespace FensaRix.Classes
                     }
 
                     //get file
-                    byte[] calibFile = File32.ReadAllBytes(File);
+                    byte[] fileContents = File32.ReadAllBytes(File);
 
                     //get file name in ascii
-                    byte[] CalibFileNameAsBytes = ASCIIEncoding.ASCII.GetBytes(FileName);
+                    byte[] FileNameAsBytes = ASCIIEncoding.ASCII.GetBytes(FileName);
 
                     //get message length
-                    int length = CalibFileNameAsBytes.Length + calibFile.Length;
+                    int length = FileNameAsBytes.Length + fileContents.Length;
 
                     //setup package 
                     List<byte> data = new List<byte>();
                     data.Add(6); //setFile needs to be in front of entire container
-                    byte[] lengthAsStrBytes = new byte[] { (byte) (length >> 24),
+                    byte[] lengthAsBytes = new byte[] { (byte) (length >> 24),
                                                            (byte) (length >> 16),
                                                            (byte) (length >> 8 ),
                                                            (byte) (length >> 0)  };
-                    data.AddRange(lengthAsStrBytes);            //message length
-                    data.AddRange(CalibFileNameAsBytes);        //file name
-                    data.AddRange(calibFile);                   //fiel contents
+                    data.AddRange(lengthAsBytes);               //message length
+                    data.AddRange(FileNameAsBytes);             //file name
+                    data.AddRange(fileContents);                //file contents
 
                     Crc16Ccitt crc = new Crc16Ccitt(InitialCrcValue.Zeros);
                     ushort data_crc = crc.ComputeChecksum(data.ToArray());   // get data CRC
