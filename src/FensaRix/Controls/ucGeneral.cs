@@ -147,18 +147,17 @@ namespace FensaRix.Controls
         /// </summary>
         /// <param name="sStatus"></param>
         /// <param name="sErrMsg"> </param>
-        /// <param name="iHwtem"></param>
-        private void Get_PN_With_Status(string sStatus, string sErrMsg, ucGeneral.HW_ITEMS iHwtem)
+        /// <param name="enumHwItem"></param>
+        private void Get_PN_With_Status(string sStatus, string sErrMsg, ucGeneral.HW_ITEMS enumHwItem)
         {
             // sStatus and sErrMsg are value copies, so failure text reaches only the status line.
             // A failure disconnects, but GetPN still tries the next item. Each call adds exactly
             // one status line.
             try
             {
-                ucGeneral.HW_ITEMS enumHwtem = (ucGeneral.HW_ITEMS)(iHwtem);
                 // A value outside these four cases updates no label but still logs the success
                 // text.
-                switch (enumHwtem)
+                switch (enumHwItem)
                 {
                     case HW_ITEMS.HW_ITEM_ECU:
                         lblECU.Text = Data.Get_ECU_Part_Number();
@@ -290,11 +289,11 @@ namespace FensaRix.Controls
         private void ucGeneral_Load(object sender, EventArgs e)
         {
             MoveControls();
-            // Order matters: the adapter lists must exist before CheckResigtryForKey matches the
+            // Order matters: the adapter lists must exist before CheckRegistryForKey matches the
             // registry vendor against them.
             UpdateCanDeviceList();
             UpdateCanBaudRate();
-            CheckResigtryForKey();
+            CheckRegistryForKey();
             // Set last. Until then cbCanDeviceIdSelect_SelectedIndexChanged ignores selection
             // changes made while the lists are filled.
             bLaunchAppComplete = true;
@@ -506,12 +505,12 @@ namespace FensaRix.Controls
         /// </summary>
         private void UpdateCanDeviceList()
         {
-            #region Variable Displaration
+            #region Variable Declaration
             string sSecName;
             string sKeyName;
             System.Text.StringBuilder sKeyValue = new System.Text.StringBuilder(2048);
             uint keyValue = 32;
-            #endregion Variable Displaration
+            #endregion Variable Declaration
 
             //Get the list of DLL available
             sSecName = "RP1210Support";
@@ -581,7 +580,7 @@ namespace FensaRix.Controls
                 l = sKeyDevice.LastIndexOf(',');
 
                 string sKeyValue1 = sKeyDevice.Substring(l + 1, sKeyDevice.Length - (l + 1));
-                int iKeyValue1 = Convert.ToInt32(sKeyValue1.ToString(), 10);
+                int iKeyValue1 = Convert.ToInt32(sKeyValue1, 10);
 
                 bool bCanProt = false;
                 // Inclusive bound: a count of 3 reads ProtocolInformation0 through
@@ -677,7 +676,7 @@ namespace FensaRix.Controls
                 WritePrivateProfileString(sSecName, sKeyName, sDLLFileName, m_sPath);
             }
             sKeyName = "CAN_VendorName";
-            WritePrivateProfileString(sSecName, sKeyName, cbCanDeviceSelect.Text.ToString(), m_sPath);
+            WritePrivateProfileString(sSecName, sKeyName, cbCanDeviceSelect.Text, m_sPath);
 
             //Open INI file find CAN device is Connected
             string fileName = this.lsIniFilenamelist[this.cbCanDeviceSelect.SelectedIndex];
@@ -685,15 +684,15 @@ namespace FensaRix.Controls
             this.cbDeviceIdSelect.Items.Clear();
             sSecName = "VendorInformation";
             sKeyName = "Protocols";
-            System.Text.StringBuilder sKeylValue = new System.Text.StringBuilder(1024);
+            System.Text.StringBuilder sbKeyValue = new System.Text.StringBuilder(1024);
 
-            GetPrivateProfileString(sSecName, sKeyName, "", sKeylValue, 1023, m_sSysRoot + "\\" + fileName);
-            String sKeyValue = sKeylValue.ToString();
+            GetPrivateProfileString(sSecName, sKeyName, "", sbKeyValue, 1023, m_sSysRoot + "\\" + fileName);
+            String sKeyValue = sbKeyValue.ToString();
 
             int l = 0;
             l = sKeyValue.LastIndexOf(',');
             String sKeyValue1 = sKeyValue.Substring(l + 1, sKeyValue.Length - (l + 1));
-            int iKeyValue1 = Convert.ToInt32(sKeyValue1.ToString(), 10);
+            int iKeyValue1 = Convert.ToInt32(sKeyValue1, 10);
 
             // Same inclusive protocol scan as UpdateCanDeviceList. The break below ends it after
             // the first CAN section, so only that section supplies device ids.
@@ -757,13 +756,13 @@ namespace FensaRix.Controls
         /// <param name="e"></param>
         private void cbCanDeviceIdSelect_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // Skipped during load, where CheckResigtryForKey writes CAN_DeviceId itself.
+            // Skipped during load, where CheckRegistryForKey writes CAN_DeviceId itself.
             if (!bLaunchAppComplete)
                 return;
             string sSecName = "CONFIG";
             string sKeyName = "CAN_DeviceId";
             string sKeyValue = this.cbDeviceIdSelect.SelectedItem.ToString();
-            WritePrivateProfileString(sSecName, sKeyName, sKeyValue.ToString(), m_sPath);
+            WritePrivateProfileString(sSecName, sKeyName, sKeyValue, m_sPath);
         }
 
         #region Registry Configuration
@@ -772,7 +771,7 @@ namespace FensaRix.Controls
         /// value, or one matching no adapter, the device id currently shown is saved instead. When
         /// both vendor and id match, the selection controls are hidden.
         /// </summary>
-        public void CheckResigtryForKey()
+        public void CheckRegistryForKey()
         {
             string sVendor = "";
             int iSel = 0;
@@ -796,7 +795,7 @@ namespace FensaRix.Controls
             for (int i = 0; i < lsIniFilenamelist.Count; i++)
             {
                 string sFilename = "";
-                sFilename = lsIniFilenamelist[i].ToString().Trim();
+                sFilename = lsIniFilenamelist[i].Trim();
                 string sValue = sVendor.Trim() + ".ini";
                 // Case-sensitive match of the trimmed Vendor plus ".ini" against the INI names, so
                 // "ABC " matches "ABC.ini".
@@ -935,7 +934,7 @@ namespace FensaRix.Controls
                 return false;
             }
         }
-        #endregion ResigtryKeyCheck
+        #endregion Registry Configuration
 
         /// <summary>
         /// gets Can Device ID
@@ -990,7 +989,7 @@ namespace FensaRix.Controls
             string sSecName = "CONFIG";
             string sKeyName = "CAN_BaudRate";
             string sKeyValue = this.cmbBaudRate.SelectedItem.ToString();
-            WritePrivateProfileString(sSecName, sKeyName, sKeyValue.ToString(), m_sPath);
+            WritePrivateProfileString(sSecName, sKeyName, sKeyValue, m_sPath);
         }
     }
 
