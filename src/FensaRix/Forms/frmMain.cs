@@ -185,7 +185,7 @@ namespace FensaRix.Forms
         /// Index 1 is the page right after General. In the full edition that is the Bus Monitor; in
         /// the OnLane Video edition, which has only General and VDR, it is VDR.
         /// </summary>
-        private const int MONITOR_TAB = 1;
+        private const int TAB_AFTER_GENERAL = 1;
 
         /// <summary>
         /// No CharSet is given, so the strings are marshalled as ANSI. The call writes the key into
@@ -205,7 +205,7 @@ namespace FensaRix.Forms
         private void frmMain_Load(object sender, EventArgs e)
         {
             // Calls a constructor to initialize the object.
-            Classes.IniFile ini1 = new Classes.IniFile("config.ini");
+            Classes.IniFile ini = new Classes.IniFile("config.ini");
             // Only the OnLane Video edition opens on the second page. The other editions keep the
             // designer's index 0.
             if (m_enumVersion == VERSION.ONLANE_VIDEO_VERSION)
@@ -214,7 +214,7 @@ namespace FensaRix.Forms
                  * For Onlane video the default tab selection is the tab
                  * following the General tab.
                  ***************************************************************************/
-                tcMain.SelectedIndex = MONITOR_TAB;           
+                tcMain.SelectedIndex = TAB_AFTER_GENERAL;           
             }
         }
         #region Events from Controls
