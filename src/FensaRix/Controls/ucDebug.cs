@@ -753,16 +753,16 @@ namespace FensaRix.Controls
         //Replace All Non Printable Ascii Character With Desired Character
         private void ReplaceNonPrintableAsciiWithDesiredCharacter(ref byte[] byReturned)
         {
-            //Char To Replce
+            //Char To Replace
             char charDesired = '?';
 
             for (int idx = 0; idx < byReturned.Length; idx++)
             {
-                char byTemp = (char)byReturned[idx];
+                char chTemp = (char)byReturned[idx];
                 // Keeps 32 to 126 plus CR, LF and tab. For example, 0x07 or 0xC8 becomes '?'.
-                if (byTemp < 32 || byTemp > 126)
+                if (chTemp < 32 || chTemp > 126)
                 {
-                    if (byTemp != '\n' && byTemp != '\t' && byTemp != '\r')
+                    if (chTemp != '\n' && chTemp != '\t' && chTemp != '\r')
                     {
                         //Replace With Desired Char
                         byReturned[idx] = (byte)charDesired;
