@@ -19,7 +19,7 @@ namespace FensaRix.Controls
         private string m_sPath = "";
         private string m_sConfigFile = "";
         private string m_sSection = "ST3_Item";
-        private int m_iCurrentSafeTrackSelection;
+        private int m_iCurrentSafeTrakSelection;
 
         [DllImport("kernel32.dll")]
         private static extern uint GetPrivateProfileString(
@@ -735,7 +735,7 @@ namespace FensaRix.Controls
             {
                 iSelectedIndex = lCb.SelectedIndex;
 
-                m_iCurrentSafeTrackSelection = iSelectedIndex;
+                m_iCurrentSafeTrakSelection = iSelectedIndex;
 
                 SetConfigurationFilePath();
                 FillTestList();
@@ -754,7 +754,7 @@ namespace FensaRix.Controls
         /// </summary>
         private void SetConfigurationFilePath()
         {
-            switch(m_iCurrentSafeTrackSelection)
+            switch(m_iCurrentSafeTrakSelection)
             {
                 case 0:
                     m_sConfigFile = m_sPath + @"\ST3_Diagnostic_Config.ini";

@@ -45,18 +45,18 @@ namespace FensaRix.Controls
         private ucComboEntry uceSelect;
         private ucTextEntry uctText;
 
-        private int nCustomeParamsBytesIncluded;
-        private int nCurrentSafeTrackSelection;
+        private int nCustomerParamsBytesIncluded;
+        private int nCurrentSafeTrakSelection;
 
         private string m_sPath = "";
         private string m_sConfigFile = "";
 
-        private uint[] m_uiArrViop = new uint[29];
-        private uint[] m_uiArrCust = new uint[16];
+        private uint[] m_uiArrViop = new uint[m_ciViopBuffSize];
+        private uint[] m_uiArrCust = new uint[m_ciCustBuffSize];
         private uint[] m_uiArrUnusedIndex;
 
-        private byte[] m_byViop = new byte[29];
-        private byte[] m_byCust = new byte[16];
+        private byte[] m_byViop = new byte[m_ciViopBuffSize];
+        private byte[] m_byCust = new byte[m_ciCustBuffSize];
         private byte[] m_byOutbytes;
 
         // Raised when In Test...
@@ -323,7 +323,7 @@ namespace FensaRix.Controls
             // Setting SelectedIndex raises SelectedIndexChanged only when the index changes, so
             // the field is also assigned directly below.
             this.comboBox1.SelectedIndex = index;
-            nCurrentSafeTrackSelection = index;
+            nCurrentSafeTrakSelection = index;
         }
 
         private void ShowError(String pText)
@@ -451,7 +451,7 @@ namespace FensaRix.Controls
             if (flowLayoutPanel1.Controls.Count > 0)
             {
 
-                String pFileName = GetFileNameSave(nCurrentSafeTrackSelection);
+                String pFileName = GetFileNameSave(nCurrentSafeTrakSelection);
                 if (pFileName == "")
                     return;
 
@@ -489,7 +489,7 @@ namespace FensaRix.Controls
             SetConfigurationFilePath();
             GetUnusedByteInfo();
 
-            String pFileName = GetFileNameOpen(nCurrentSafeTrackSelection);
+            String pFileName = GetFileNameOpen(nCurrentSafeTrakSelection);
             if (pFileName == "")
                 return;
 
@@ -501,7 +501,7 @@ namespace FensaRix.Controls
            byte[] custByte = new byte[m_ciCustBuffSize];
    
             FileStream fsFile = new FileStream(pFileName, FileMode.Open);
-            nCustomeParamsBytesIncluded = 0;
+            nCustomerParamsBytesIncluded = 0;
 
             // A file longer than 30 bytes is read as 16 customer bytes followed by 29 VIOP bytes,
             // which is the 45-byte encoder layout. A 29-byte file is read as VIOP only.
@@ -512,7 +512,7 @@ namespace FensaRix.Controls
                 Buffer.BlockCopy(custByte, 0, m_byCust, 0, m_ciCustBuffSize);
                flowLayoutPanel1.Controls.AddRange(this.Options_Decoder_Ring_Customer_Params(custByte));
 
-               nCustomeParamsBytesIncluded = m_ciCustBuffSize;
+               nCustomerParamsBytesIncluded = m_ciCustBuffSize;
            }
 
             // Now read VIOP
@@ -528,19 +528,19 @@ namespace FensaRix.Controls
             // unclaimed bytes from the snapshot this builds.
             UpdateFinalBuffer();
 
-              // The VIOP decoder shifts byte indexes when nCustomeParamsBytesIncluded is 16, so
+              // The VIOP decoder shifts byte indexes when nCustomerParamsBytesIncluded is 16, so
               // that field must be set before this call.
               flowLayoutPanel1.Controls.AddRange(this.Options_Decoder_Ring(viopByte));
 
             // for there is no user param in st3 device
-            switch (nCurrentSafeTrackSelection)
+            switch (nCurrentSafeTrakSelection)
             {
                 case 0:
-                    nCustomeParamsBytesIncluded = 0;
+                    nCustomerParamsBytesIncluded = 0;
                     break;
                 case 1:
                 case 2:
-                    nCustomeParamsBytesIncluded = m_ciCustBuffSize;
+                    nCustomerParamsBytesIncluded = m_ciCustBuffSize;
                     break;
             }
         }
@@ -618,10 +618,10 @@ namespace FensaRix.Controls
                     if (tCustomBuff != null)            // Update Custom Params In Display
                     {
                         flowLayoutPanel1.Controls.AddRange(this.Options_Decoder_Ring_Customer_Params(tCustomBuff));
-                        nCustomeParamsBytesIncluded = m_ciCustBuffSize;
+                        nCustomerParamsBytesIncluded = m_ciCustBuffSize;
                     }
                     else
-                        nCustomeParamsBytesIncluded = 0;        // This SafeTrak Does Not Support Customer Params
+                        nCustomerParamsBytesIncluded = 0;        // This SafeTrak Does Not Support Customer Params
 
                     flowLayoutPanel1.Controls.AddRange(this.Options_Decoder_Ring(tBuffToRead));     // Update VIOP Display
 
@@ -914,7 +914,7 @@ namespace FensaRix.Controls
         /// </summary>
         private void SetConfigurationFilePath()
         {
-            switch(nCurrentSafeTrackSelection)
+            switch(nCurrentSafeTrakSelection)
             {
                 case 0:
                     m_sConfigFile = m_sPath + "\\ST3_VIOP_Config.ini";
@@ -949,15 +949,15 @@ namespace FensaRix.Controls
             SetConfigurationFilePath();
             GetUnusedByteInfo();
 
-            switch (nCurrentSafeTrackSelection)
+            switch (nCurrentSafeTrakSelection)
             {
                 case 0:
-                    nCustomeParamsBytesIncluded = 0;
+                    nCustomerParamsBytesIncluded = 0;
                     break;
                 case 1:
                 case 2:
                     this.ReadFromSafeTrak_CustomerParams();
-                    nCustomeParamsBytesIncluded = m_ciCustBuffSize;
+                    nCustomerParamsBytesIncluded = m_ciCustBuffSize;
                     break;
             }
 
@@ -1150,8 +1150,8 @@ namespace FensaRix.Controls
                             // fields move up by 16. For example, StartByte 3 is stored as index 2
                             // for ST3 and index 18 for ST3+/ST4. The read above still uses the
                             // unshifted index into the 29-byte VIOP buffer.
-                            if (nCustomeParamsBytesIncluded == m_ciCustBuffSize)
-                                nByteNum = nByteNum + (uint)nCustomeParamsBytesIncluded;
+                            if (nCustomerParamsBytesIncluded == m_ciCustBuffSize)
+                                nByteNum = nByteNum + (uint)nCustomerParamsBytesIncluded;
 
                             tOptionsValue[x] = new OptionsValue(sTitle, iValue, iMinVal, iMaxVal, (int)(nByteNum - 1), (int)nStartBit, (int)nSize, iType);
                             break;
@@ -1160,8 +1160,8 @@ namespace FensaRix.Controls
                         case 2:
                             iIndex = this.GetIndexFromBytes(Options[nByteNum - 1], (int)nStartBit, (int)nSize, iType);
                             
-                            if (nCustomeParamsBytesIncluded == m_ciCustBuffSize)
-                                nByteNum = nByteNum + (uint)nCustomeParamsBytesIncluded;
+                            if (nCustomerParamsBytesIncluded == m_ciCustBuffSize)
+                                nByteNum = nByteNum + (uint)nCustomerParamsBytesIncluded;
 
                             // For type 0, the bit-field value selects entry index + 1 of the Op
                             // list. For type 2, the whole byte is the index. An index at or beyond
@@ -1505,7 +1505,7 @@ namespace FensaRix.Controls
         {
             Int32 OptionCount = 0;
 
-            switch (nCurrentSafeTrackSelection)
+            switch (nCurrentSafeTrakSelection)
             {
                 case 0:
                     OptionCount = m_ciViopBuffSize;
@@ -1584,7 +1584,7 @@ namespace FensaRix.Controls
             {
                 iSelIndex = cb.SelectedIndex;
 
-                nCurrentSafeTrackSelection = iSelIndex;
+                nCurrentSafeTrakSelection = iSelIndex;
 
                 if (ModuleTypeEvent != null)
                     ModuleTypeEvent(iSelIndex);
@@ -1599,7 +1599,7 @@ namespace FensaRix.Controls
         {
             // The combined map uses the same layout as the encoder and UpdateFinalBuffer: customer
             // bytes at 0–15, then VIOP bytes at 16–44. ST3 uses the 29 VIOP entries alone.
-            switch (nCurrentSafeTrackSelection)
+            switch (nCurrentSafeTrakSelection)
             {
                 case 0:
                     m_uiArrUnusedIndex = new uint[m_ciViopBuffSize];
@@ -1758,7 +1758,7 @@ namespace FensaRix.Controls
         /// </summary>
         private void UpdateFinalBuffer()
         {
-            switch (nCurrentSafeTrackSelection)
+            switch (nCurrentSafeTrakSelection)
             {
                 case 0:
                     m_byOutbytes = new Byte[m_ciViopBuffSize];
