@@ -52,7 +52,7 @@ namespace FensaRix.Tests
         {
             foreach (int row in rows)
                 List.Items[row].Checked = true;
-            vdr.GetType().GetField("m_sDirctoryPath", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(vdr, Out);
+            vdr.GetType().GetField("m_sDirectoryPath", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(vdr, Out);
             vdr.GetType().GetField("m_sFileExtension", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(vdr, extension);
             Call(vdr, "DisableControlsInVdrTab");  // as the button does before its folder prompt
             Call(vdr, "UpdateListFromSelectedItems", prefix, extension);

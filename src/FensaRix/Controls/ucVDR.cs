@@ -76,7 +76,7 @@ namespace FensaRix.Controls
         private const uint cuiId19 = 19u;
         private const uint cuiId20 = 20u;
 
-        private string m_sDirctoryPath = "";  
+        private string m_sDirectoryPath = "";  
         private string m_sFilename = "";     
         private string m_sFilePath = "";        
         private string m_sFileExtension = ""; 
@@ -466,7 +466,7 @@ namespace FensaRix.Controls
 
                     if(iSelectedCount==1)
                     {
-                        m_sDirctoryPath = ucVDR.m_sLogPath;
+                        m_sDirectoryPath = ucVDR.m_sLogPath;
 
                         // Converting selected item datalog details to VDR####.JPG
                         for (int i = 0; i < lvFileList.Items.Count; i++)
@@ -477,7 +477,7 @@ namespace FensaRix.Controls
                                 // Example: row "VDR0012" gives local "vdr0012.jpg" in the log
                                 // folder and device path "nand:/nand/vdr0012.jpg".
                                 m_sFilename = m_sFilename.ToLower() + ".jpg";
-                                m_sFilePath = m_sDirctoryPath + "\\" + m_sFilename;
+                                m_sFilePath = m_sDirectoryPath + "\\" + m_sFilename;
                                 // Below, the preview is cleared before File.Delete. Image.FromFile
                                 // keeps its file locked until the image is disposed, so a shown
                                 // preview of the same clip could not be deleted. After the delete,
@@ -706,12 +706,12 @@ namespace FensaRix.Controls
             {
                 string sMessage = e.Message;
                 this.Invoke((MethodInvoker)UpdateDownloadInCompleteInfo);
-                string sOnLaneUTA = "FensaRix";
+                string sOnLaneVideo = "FensaRix";
                 if (Data.CheckLimitedVersion())
                 {
-                    sOnLaneUTA = "OnLane Video";
+                    sOnLaneVideo = "OnLane Video";
                 }
-                MessageBox.Show(sMessage, sOnLaneUTA, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show(sMessage, sOnLaneVideo, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return false;
             }
         }
@@ -749,12 +749,12 @@ namespace FensaRix.Controls
             {
                 string sMessage = e.Message;
                 UpdateDownloadInCompleteInfo();
-                string sOnLaneUTA = "FensaRix";
+                string sOnLaneVideo = "FensaRix";
                 if (Data.CheckLimitedVersion())
                 {
-                    sOnLaneUTA = "OnLane Video";
+                    sOnLaneVideo = "OnLane Video";
                 }
-                MessageBox.Show(sMessage, sOnLaneUTA,
+                MessageBox.Show(sMessage, sOnLaneVideo,
                     MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return false;
             }
@@ -1083,7 +1083,7 @@ namespace FensaRix.Controls
                 // PGN in bytes 4–6, a priority byte, source at 8, destination at 9, then the
                 // payload from 10. A payload that starts with ciReadRequestViop is a status frame.
                 // It ends this chunk whatever its code and writes nothing to the file.
-                if (ablRet[4] == 0x00 && ablRet[5] == 0xEF && ablRet[6] == 0x00
+                if (ablRet[4] == 0x00 && ablRet[5] == ciFlag && ablRet[6] == 0x00
                  && ablRet[8] == ciSafeTrakAddress && ablRet[9] == ciFensarixAddress && ablRet[10] == ciReadRequestViop )
                 {
                     bLastFlag = true;
@@ -1122,7 +1122,7 @@ namespace FensaRix.Controls
                 // the next one expected; a repeated or out-of-order frame matches neither branch
                 // and is dropped. 43 is the highest sequence a full chunk uses. The 2 s timeout
                 // restarts only here, on a valid data frame.
-                if (ablRet[4] == 0x00 && ablRet[5] == 0xEF && ablRet[6] == 0x00 
+                if (ablRet[4] == 0x00 && ablRet[5] == ciFlag && ablRet[6] == 0x00 
                  && ablRet[8] == ciSafeTrakAddress && ablRet[9] == ciFensarixAddress
                  && ablRet[10] == ciRequest && ablRet[11] == iExpectedSequenceCount
                  && iExpectedSequenceCount <= 43)
@@ -1248,7 +1248,7 @@ namespace FensaRix.Controls
 
 
                 }
-                else if (ablRet[4] == 0x00 && ablRet[5] == 0xEF && ablRet[6] == 0x00
+                else if (ablRet[4] == 0x00 && ablRet[5] == ciFlag && ablRet[6] == 0x00
                     && ablRet[8] == ciSafeTrakAddress && ablRet[9] == ciFensarixAddress
                     && ablRet[10] == ciRequest && ablRet[11] == 0xFF && ablRet[12] == 0xFF
                     && iPacketCount > 0)
@@ -1461,7 +1461,7 @@ namespace FensaRix.Controls
                     break;
                 }
 
-                if (ablRet[4] == 0x00 && ablRet[5] == 0xEF && ablRet[6] == 0x00
+                if (ablRet[4] == 0x00 && ablRet[5] == ciFlag && ablRet[6] == 0x00
                  && ablRet[8] == ciSafeTrakAddress && ablRet[9] == ciFensarixAddress && ablRet[10] == ciReadRequestViop)
                 {
                     bLastFlag = true;
@@ -1493,7 +1493,7 @@ namespace FensaRix.Controls
 
                 } 
 
-                if (ablRet[4] == 0x00 && ablRet[5] == 0xEF && ablRet[6] == 0x00 
+                if (ablRet[4] == 0x00 && ablRet[5] == ciFlag && ablRet[6] == 0x00 
                  && ablRet[8] == ciSafeTrakAddress && ablRet[9] == ciFensarixAddress
                  && ablRet[10] == ciRequest && ablRet[11] == iExpectedSequenceCount
                  && iExpectedSequenceCount <= 43 )
@@ -1594,7 +1594,7 @@ namespace FensaRix.Controls
 
 
                 }
-                else if (ablRet[4] == 0x00 && ablRet[5] == 0xEF && ablRet[6] == 0x00 
+                else if (ablRet[4] == 0x00 && ablRet[5] == ciFlag && ablRet[6] == 0x00 
                     && ablRet[8] == ciSafeTrakAddress && ablRet[9] == ciFensarixAddress
                     && ablRet[10] == ciRequest && ablRet[11] == 0xFF && ablRet[12] == 0xFF
                     && iPacketCount > 0)
@@ -2142,7 +2142,7 @@ namespace FensaRix.Controls
                 Format4DigitIndex(iIndex, ref sIndexData);
                 m_sFilename = sFilename + sIndexData;
                 m_sFilename = m_sFilename.ToLower() + sExtension;
-                m_sFilePath = m_sDirctoryPath + "\\" + m_sFilename;
+                m_sFilePath = m_sDirectoryPath + "\\" + m_sFilename;
                 m_sFilename = "nand:/nand/" + m_sFilename.ToLower();
 
 
@@ -2159,15 +2159,15 @@ namespace FensaRix.Controls
         /// <summary>
         /// The caller disabled the tab, so cancelling the folder dialog must re-enable it.
         /// </summary>
-        private void PromptDirectoryPathAndDownload(string sFilename, string sExtenstion)
+        private void PromptDirectoryPathAndDownload(string sFilename, string sExtension)
         {
             FolderBrowserDialog fbdDialog = new FolderBrowserDialog();
             DialogResult drResult = fbdDialog.ShowDialog();
             if (drResult == DialogResult.OK)
             {
-                m_sFileExtension = sExtenstion;
-                m_sDirctoryPath = fbdDialog.SelectedPath;
-                UpdateListFromSelectedItems(sFilename, sExtenstion);
+                m_sFileExtension = sExtension;
+                m_sDirectoryPath = fbdDialog.SelectedPath;
+                UpdateListFromSelectedItems(sFilename, sExtension);
                 StartDownload();
             }
             else
@@ -2406,7 +2406,7 @@ namespace FensaRix.Controls
                 m_lsFilenameList.Clear();
                 m_lsFilePathList.Clear();
 
-                m_sDirctoryPath = ucVDR.m_sLogPath;
+                m_sDirectoryPath = ucVDR.m_sLogPath;
 
                 for (int iCount = 0; iCount < lvFileList.Items.Count; iCount++)
                 {
@@ -2419,7 +2419,7 @@ namespace FensaRix.Controls
                     m_sFilename = "odo" + sIndexData;
                     m_sFilename = m_sFilename.ToLower() + ".txt";
                     // No separator is added because m_sLogPath already ends with a backslash.
-                    m_sFilePath = m_sDirctoryPath + m_sFilename;
+                    m_sFilePath = m_sDirectoryPath + m_sFilename;
                     m_sFilename = "nand:/nand/" + m_sFilename.ToLower();
 
                     m_lsFilenameList.Add(m_sFilename);
