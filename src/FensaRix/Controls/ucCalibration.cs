@@ -154,8 +154,8 @@ namespace FensaRix.Controls
         {
             string sStatus;
             // Each nudge creates its own flash handler and shows whatever status text it returns.
-            ICyclopsFlash m_flash = new CyclopsFlashProc();
-            sStatus = m_flash.SetCalNudge(CalNudge.Later_Warnings);
+            ICyclopsFlash flash = new CyclopsFlashProc();
+            sStatus = flash.SetCalNudge(CalNudge.Later_Warnings);
             System.Windows.Forms.MessageBox.Show(sStatus);
         }
         /// <summary>
@@ -164,8 +164,8 @@ namespace FensaRix.Controls
         private void EarlierWarnings()
         {
             string sStatus;
-            ICyclopsFlash m_flash = new CyclopsFlashProc();
-            sStatus = m_flash.SetCalNudge(CalNudge.Earlier_Warnings);
+            ICyclopsFlash flash = new CyclopsFlashProc();
+            sStatus = flash.SetCalNudge(CalNudge.Earlier_Warnings);
             System.Windows.Forms.MessageBox.Show(sStatus);
         }
         /// <summary>
@@ -174,8 +174,8 @@ namespace FensaRix.Controls
         private void LeftWarnings()
         {
             string sStatus;
-            ICyclopsFlash m_flash = new CyclopsFlashProc();
-            sStatus = m_flash.SetCalNudge(CalNudge.Later_Left);
+            ICyclopsFlash flash = new CyclopsFlashProc();
+            sStatus = flash.SetCalNudge(CalNudge.Later_Left);
             System.Windows.Forms.MessageBox.Show(sStatus);
         }
         /// <summary>
@@ -184,8 +184,8 @@ namespace FensaRix.Controls
         private void RightWarnings()
         {
             string sStatus;
-            ICyclopsFlash m_flash = new CyclopsFlashProc();
-            sStatus = m_flash.SetCalNudge(CalNudge.Later_Right);
+            ICyclopsFlash flash = new CyclopsFlashProc();
+            sStatus = flash.SetCalNudge(CalNudge.Later_Right);
             System.Windows.Forms.MessageBox.Show(sStatus);
         }
         /// <summary>
@@ -199,18 +199,18 @@ namespace FensaRix.Controls
             if (fbd.ShowDialog() == DialogResult.OK)
             {
                 this.Invalidate();
-                ICyclopsFlash m_flash = new CyclopsFlashProc();
+                ICyclopsFlash flash = new CyclopsFlashProc();
                 strFolderLocation = fbd.SelectedPath;
                 // Index 0 uses SaveCurrentThreeToFile, and 1 and 2 share SaveCurrentFourToFile.
                 // Any other value writes nothing, but the chosen folder is still kept.
                 switch (nCurrentSafeTrakSelection)
                 {
                     case 0:
-                        m_flash.SaveCurrentThreeToFile(strFolderLocation);
+                        flash.SaveCurrentThreeToFile(strFolderLocation);
                         break;
                     case 1:
                     case 2:
-                        m_flash.SaveCurrentFourToFile(strFolderLocation);
+                        flash.SaveCurrentFourToFile(strFolderLocation);
                         break;
                 }
 
@@ -228,17 +228,17 @@ namespace FensaRix.Controls
             fbd.SelectedPath = strFolderLocation;
             if (fbd.ShowDialog() == DialogResult.OK)
             {
-                ICyclopsFlash m_flash = new CyclopsFlashProc();
+                ICyclopsFlash flash = new CyclopsFlashProc();
                 strFolderLocation = fbd.SelectedPath;
                 // Same index mapping as SaveCal, passing the chosen folder to the ToSafeTrak call.
                 switch (nCurrentSafeTrakSelection)
                 {
                     case 0:
-                        m_flash.SaveCurrentThreeToSafeTrak(strFolderLocation);
+                        flash.SaveCurrentThreeToSafeTrak(strFolderLocation);
                         break;
                     case 1:
                     case 2:
-                        m_flash.SaveCurrentFourToSafeTrak(strFolderLocation);
+                        flash.SaveCurrentFourToSafeTrak(strFolderLocation);
                         break;
                 }
             }
